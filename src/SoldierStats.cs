@@ -1,0 +1,71 @@
+using UnityEngine;
+using Invector.CharacterController;
+
+/// <summary>
+/// Applies server-side MobCloudData to an Invector AI shooter.
+/// </summary>
+public class SoldierStats : MonoBehaviour {
+
+    private Invector.v_AIController tpc;
+    private vShooterManager shooterManager;
+    private vShooterWeapon shooterWeapon;
+
+    public MobWeaponType mobWeaponType;
+
+    // Use this for initialization
+    void Awake () {
+	
+        tpc = GetComponent<Invector.v_AIController>();
+
+        shooterManager = GetComponent<vShooterManager>();
+
+        if (shooterManager)
+            shooterWeapon = shooterManager.rWeapon;
+	}
+
+    public void SetSoldierStats(ref MobCloudData data)
+    {
+        if (data != null)
+        {
+            if (tpc)
+            {
+                // Speeds scale by data.Speed / MaxSpeed, so 3 / 6 halves them. The scaling
+                // multiplies the current values, so repeated calls compound.
+                float ratio = 1.0f;
+                if (BotsStatsLoader.Instance && BotsStatsLoader.Instance.MaxSpeed > 0.0f)
+                    ratio = data.Speed / BotsStatsLoader.Instance.MaxSpeed;
+
+                tpc.currentHealth = tpc.maxHealth = data.Health;
+                tpc.patrolSpeed *= ratio;
+                tpc.chaseSpeed *= ratio;
+                tpc.strafeSpeed *= ratio;
+            }
+            if (shooterWeapon)
+            {
+                // Damage is truncated to an int with no spread; for example, 12.9 becomes 12.
+                shooterWeapon.maxDamage = shooterWeapon.minDamage = (int)data.Damage;
+                shooterWeapon.projectilesPerShot = data.BulletsInShot;
+                shooterWeapon.shootFrequency = data.FireRate;
+                shooterWeapon.dispersion = data.Scatter;
+                // Other weapon types keep their existing clip size.
+                switch (mobWeaponType)
+                {
+                    case MobWeaponType.PISTOL:
+                        shooterWeapon.clipSize = 16;
+                        break;
+
+                    case MobWeaponType.RIFLE:
+                        shooterWeapon.clipSize = 30;
+                        break;
+
+                    case MobWeaponType.SHOTGUN:
+                        shooterWeapon.clipSize = 7;
+                        break;
+
+                }
+                
+            }
+                
+        }
+    }
+}

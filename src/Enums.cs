@@ -200,3 +200,43 @@ public enum MobWeaponType
     RIFLE,
     SHOTGUN
 }
+
+/// <summary>
+/// Where a shop tab is offered: the first member, as in ControlsOption, means both.
+/// </summary>
+public enum ShopPanelMode
+{
+    Both,
+    OnlyGame,
+    OnlyMenu
+}
+
+[System.Serializable]
+public struct MeshMaterial
+{
+    public Renderer renderer;
+    public Material material;
+}
+
+/// <summary>
+/// One skin: the renderers it shows and the material each of them takes.
+/// </summary>
+[System.Serializable]
+public struct Meshes
+{
+    public MeshMaterial[] meshesArray;
+}
+
+[System.Serializable]
+public struct Sounds
+{
+    public SoundType type;
+    public AudioClip clip;
+}
+
+[System.Serializable]
+public struct PanelMusic
+{
+    public MenuState state;
+    public AudioClip clip;
+}

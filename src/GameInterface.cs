@@ -600,7 +600,7 @@ public class GameInterface : MonoBehaviour
         }
     }
 
-    public void ViewMessagePanel(string msg, Sprite icon)
+    public void ViewMessagePanel(string msg, Sprite icon = null)
     {
         if (messagePanel)
         {

@@ -304,7 +304,7 @@ public class GameManager : MonoBehaviour {
         if (menuManager)
             menuManager.DeactivatePanel(MenuState.Game);
         if (SoundManager.Instance)
-            SoundManager.Instance.PlayOneShotSound(isWin ? SoundType.WinMusic : SoundType.LoseMusic);
+            SoundManager.Instance.PlayOneShotSound(isWin ? SoundType.WIN : SoundType.LOSE);
 
         // WaitForSeconds follows Time.timeScale. DeactivatePanel does not touch timeScale, so this
         // delay runs at the speed the Game panel set.

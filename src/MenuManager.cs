@@ -172,7 +172,7 @@ public class MenuManager : MonoBehaviour {
         if (LANRIDORFlurry.Instance)
         { 
             // Opening the shop from the main menu also counts as a play tap.
-            if(prevState == MenuState.Menu)
+            if(prevState == MenuState.FirstScreen)
                 LANRIDORFlurry.Instance.pSetEventStr("Tap Play Game MM");
             LANRIDORFlurry.Instance.pSetEventStr("Shop");
         }

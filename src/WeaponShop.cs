@@ -86,7 +86,7 @@ public class WeaponShop : Shop
 
                     bool isBought = false;
 
-                    if (!meleeWeaponisTake && weapon.Type == WeaponType.MELEE)
+                    if (!meleeWeaponisTake && weapon.Type == WeaponType.COLDSTEEL)
                     {
                         isBought = true;
                         meleeWeaponisTake = true;
@@ -114,7 +114,7 @@ public class WeaponShop : Shop
                     {
                         // If several rows of one type hold state 2, the last one in sheet order
                         // becomes the equipped ID.
-                        if (weapon.Type == WeaponType.MELEE) coldSteelID = itemID; else fireArmID = itemID;
+                        if (weapon.Type == WeaponType.COLDSTEEL) coldSteelID = itemID; else fireArmID = itemID;
                     }
 
                     shopItem.SetShopItem(
@@ -210,7 +210,7 @@ public class WeaponShop : Shop
 
                 if (SaveManager.Instance != null)
                 {
-                    if (panel.weaponType == WeaponType.MELEE)
+                    if (panel.weaponType == WeaponType.COLDSTEEL)
                     {
                         // The previously equipped weapon of this type drops to 1 before the ID
                         // moves, so each type keeps a single state 2.

@@ -301,11 +301,18 @@ namespace UnityEngine
             });
         }
 
+        /// <summary>A typed value (text from the host) as the parameter's type; none gives the type's default.</summary>
         internal static object Convert(object value, Type type)
         {
-            if (value == null || type.IsInstanceOfType(value)) return value;
+            if (value == null) return type.IsValueType ? Activator.CreateInstance(type) : null;
+            if (type.IsInstanceOfType(value)) return value;
             string s = value.ToString();
             if (type.IsEnum) return Enum.Parse(type, s, true);
+            if (type == typeof(Vector3))
+            {
+                float[] v = s.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                return new Vector3(v[0], v[1], v[2]);
+            }
             return System.Convert.ChangeType(s, type, System.Globalization.CultureInfo.InvariantCulture);
         }
     }

@@ -178,7 +178,7 @@ namespace UnityEngine
                 var list = new List<FieldInfo>();
                 for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
                     foreach (FieldInfo fi in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if ((fi.IsPublic || fi.IsDefined(typeof(SerializeField))) && !fi.IsNotSerialized && !fi.IsInitOnly
+                        if ((fi.IsPublic || fi.IsDefined(typeof(SerializeField))) && !fi.IsDefined(typeof(NonSerializedAttribute)) && !fi.IsInitOnly
                             && IsSerializable(fi.FieldType))
                             list.Add(fi);
                 return fields[type] = list.ToArray();
@@ -193,7 +193,7 @@ namespace UnityEngine
             if (typeof(Delegate).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface || t.IsPointer) return false;
             if (t.IsValueType && t.Namespace == "UnityEngine") return true;
             if (t.IsGenericType && !typeof(Events.UnityEventBase).IsAssignableFrom(t)) return false;
-            return t.IsSerializable;
+            return t.IsDefined(typeof(SerializableAttribute), false);
         }
 
         static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);

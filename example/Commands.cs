@@ -61,7 +61,9 @@ public class Commands
                     Pointer<IDragHandler>(Find(w[1]), Position(w[2], w[3]), (h, d) => h.OnDrag(d));
                     break;
                 case "release":
+                    // A finger lifted from a button that has gone away touches nothing.
                     GameObject released = Find(w[1]);
+                    if (!released.activeInHierarchy) break;
                     Pointer<IPointerUpHandler>(released, Vector2.zero, (h, d) => h.OnPointerUp(d));
                     Pointer<IPointerExitHandler>(released, Vector2.zero, (h, d) => h.OnPointerExit(d));
                     break;
@@ -148,8 +150,9 @@ public class Commands
         var stalkers = UnityEngine.Object.FindObjectsOfType<EnemyBot>().Where(s => !s.isDead).ToList();
         if (player && zombies.Count + stalkers.Count > 0)
         {
-            float nearest = zombies.Select(z => (Component)z).Concat(stalkers).Min(e => Vector3.Distance(e.transform.position, player.transform.position));
-            output.WriteLine($"enemies: {zombies.Count} zombies, {stalkers.Count} stalkers, nearest {nearest:0.0} away");
+            Component nearest = zombies.Select(z => (Component)z).Concat(stalkers).OrderBy(e => Vector3.Distance(e.transform.position, player.transform.position)).First();
+            output.WriteLine($"enemies: {zombies.Count} zombies, {stalkers.Count} stalkers, nearest {nearest.name} at {nearest.transform.position}, "
+                             + $"{Vector3.Distance(nearest.transform.position, player.transform.position):0.0} away");
         }
     }
 

@@ -75,6 +75,12 @@ public class GameManager : MonoBehaviour {
             if (weaponShop)
                 menuManager.startGameAction += weaponShop.SetImage;
 
+            if (shooterTopDownCursor)
+            {
+                menuManager.startGameAction += shooterTopDownCursor.StartCursor;
+                menuManager.stopGameAction += shooterTopDownCursor.StopCursor;
+            }
+
             if (bulletController)
                 menuManager.stopGameAction += bulletController.DeactivateAllBullets;
 

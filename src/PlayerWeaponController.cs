@@ -630,7 +630,7 @@ public class PlayerWeaponController : MonoBehaviour
                     var shooter = weaponsDictionary[weaponID].weapon.GetComponent<vShooterWeapon>();
                     if (shooter && shooter.projectile)
                     {
-                        shooter.projectile.GetComponent<vProjectileControl>().forceMultiplier = 100f * weaponShop.weaponsDictionary[currentWeapon].BulletSpeed;
+                        shooter.projectile.GetComponent<vProjectileControl>().forceMultiplier = 100f * weaponShop.weaponsDictionary[weaponID].BulletSpeed;
                     }
                 }
                 else

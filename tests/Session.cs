@@ -26,6 +26,37 @@ public sealed class Session : IDisposable
 
     public string SavePath => Path.Combine(Folder, "data.json");
 
+    /// <summary>A save at the given level and mission; fields not named keep the scene's defaults.</summary>
+    public static string Save(int level = 1, int mission = 0, int money = 0) =>
+        $"{{\"LEVEL\":{level},\"MISSION\":{mission},\"MONEY\":{money}}}";
+
+    /// <summary>Taps Play and taps through the tutorial when it shows.</summary>
+    public void Play()
+    {
+        Do("click PlayButton");
+        while (Shown("TutorialPanel")) Do("click TutorialPanel");
+    }
+
+    public static Invector.CharacterController.vThirdPersonController Player => Invector.CharacterController.vThirdPersonController.instance;
+
+    /// <summary>Walks the player with the joystick until it stands at the point (on the ground plane).</summary>
+    public void WalkTo(Vector3 point)
+    {
+        for (int frame = 0; frame < 3000; frame++)
+        {
+            Vector3 to = point - Player.transform.position;
+            to.y = 0;
+            if (to.magnitude < 0.3f) break;
+            Vector3 push = to.normalized * 100f;
+            Do($"joystick {push.x.ToString(System.Globalization.CultureInfo.InvariantCulture)} {push.z.ToString(System.Globalization.CultureInfo.InvariantCulture)}");
+        }
+        Do("joystick 0 0");
+    }
+
+    /// <summary>Puts an enemy a few steps in front of the player, where a shot or a swing reaches it.</summary>
+    public static void PlaceInFront(Component enemy, float distance = 4f) =>
+        enemy.transform.position = Player.transform.position + Player.transform.forward * distance;
+
     public void Do(params string[] lines)
     {
         foreach (string line in lines) commands.Run(line);

@@ -562,8 +562,6 @@ public static class Scene0
         soundPanel.soundButton = Tap("SoundButton", soundPanel.transform);
         soundPanel.buttonOn = Art("sound_on");
         soundPanel.buttonOff = Art("sound_off");
-        Tap("CheatClearButton", first.transform, cheats.ClearPrefs);
-        Tap("CheatMoneyButton", first.transform, cheats.AddMoney);
 
         // Shop: four tabs and their panels.
         GameObject shopPanel = Ui("ShopPanel", c);
@@ -755,6 +753,10 @@ public static class Scene0
         ui.LoadingPanel = Ui("LoadingPanel", c, false);
         ui.RateAsPanel = Ui("RateAsPanel", c, false);
         ui.moneyText = new[] { menuMoney, shopMoney, gameMoney };
+        // The cheat panel lies over every screen.
+        GameObject cheatPanel = Ui("CheatPanel", c);
+        Tap("CheatClearButton", cheatPanel.transform, cheats.ClearPrefs);
+        Tap("CheatMoneyButton", cheatPanel.transform, cheats.AddMoney);
 
         var tutorial = Go("TutorialController").AddComponent<TutorialController>();
         tutorial.TutorialPanel = Ui("TutorialPanel", c, false);

@@ -87,6 +87,8 @@ public class Commands
         catch (IndexOutOfRangeException) { output.WriteLine("missing argument\n" + Help); }
         catch (FormatException) { output.WriteLine("not a number in: " + line); }
         catch (KeyNotFoundException e) { output.WriteLine(e.Message); }
+        // An exception in the game's own handlers is logged and play goes on, as Unity does.
+        catch (Exception e) { Debug.LogException(e); }
         return true;
     }
 

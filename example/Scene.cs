@@ -434,6 +434,8 @@ public static class Scene0
             {
                 var gun = model.AddComponent<vShooterWeapon>();
                 gun.ammoID = i;
+                // Guns come loaded: a full clip, the reserve from the saved packs.
+                gun.ammoCount = row.CageVolume;
                 gun.upperBodyID = 1f;
                 gun.reloadTime = row.Reload;
                 gun.projectile = prefabs.playerBullets[row.Name];

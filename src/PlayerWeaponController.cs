@@ -543,14 +543,14 @@ public class PlayerWeaponController : MonoBehaviour
             var isBonus = SaveManager.Instance && SaveManager.Instance.saveCell;
             if (isBonus && SaveManager.Instance.saveCell.AMMO_PACK > 0)
             {
-                weaponsDictionary[currentWeapon].ammo = weaponsDictionary[currentWeapon].ammoInCage;
+                weaponsDictionary[weaponID].ammo = weaponsDictionary[weaponID].ammoInCage;
                 SaveManager.Instance.saveCell.AMMO_PACK--;
                 SaveManager.Instance.SaveData();
             }
 
             if (!isFastReload && ReloadAmmoAction != null && weaponShop)
             {
-                float reloadTime = weaponShop.weaponsDictionary[currentWeapon].Reload;
+                float reloadTime = weaponShop.weaponsDictionary[weaponID].Reload;
                 if (isBonus && reloadTime < 1f)
                     reloadTime = 1f;
 
@@ -620,6 +620,7 @@ public class PlayerWeaponController : MonoBehaviour
             CheckCurrentWeapon();
 
             weaponID = weaponID == meleeWeaponID ? shootWeaponID : meleeWeaponID;
+            currentWeapon = weaponsForMissionList.IndexOf(weaponID);
             weaponsDictionary[weaponID].weapon.gameObject.SetActive(true);
 
             if (shooterManager)

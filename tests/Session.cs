@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -67,9 +68,12 @@ public sealed class Session : IDisposable
     public static string Text(string name) => Get<UnityEngine.UI.Text>(name).text;
     public static bool Shown(string name) => Commands.Find(name).activeInHierarchy;
 
+    /// <summary>Ends the session; an exception the game threw on the way fails the test.</summary>
     public void Dispose()
     {
+        var errors = Host.Errors.ToArray();
         Host.Reset();
         Directory.Delete(Folder, true);
+        Assert.Empty(errors);
     }
 }

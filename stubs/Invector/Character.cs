@@ -96,6 +96,9 @@ namespace Invector.CharacterController
                 currentStamina = Mathf.Min(maxStamina, currentStamina + staminaRecovery * Time.deltaTime);
             lastStamina = currentStamina;
 
+            // The controller drives its body every frame, so a push from a hit lasts one step.
+            var body = GetComponent<Rigidbody>();
+            if (body) body.velocity = Vector3.zero;
             if (isDead) return;
             var input = new Vector3(CrossPlatformInputManager.GetAxis("Horizontal"), 0f, CrossPlatformInputManager.GetAxis("Vertical"));
             if (input.sqrMagnitude < 1e-4f) return;

@@ -332,7 +332,7 @@ public static class Scene0
             w.waypoints.waypoints.Add(t.gameObject.AddComponent<vWaypoint>());
         w.zombieDummies = Points("ZombieDummy", root, (50, 50), (-50, 50), (50, -50), (-50, -50), (0, 90), (0, -90), (90, 0), (-90, 0));
 
-        foreach (var (tool, x, z) in new[] { (ToolType.AXE, 0f, 30f), (ToolType.PIPE, 30f, 70f), (ToolType.WRENCH, -30f, -70f) })
+        foreach (var (tool, x, z) in new[] { (ToolType.AXE, -25f, 40f), (ToolType.PIPE, 25f, -40f), (ToolType.WRENCH, 25f, 70f) })
         {
             GameObject barricade = Go("Barricade" + tool, root, x, 0, z);
             Box(barricade, 6f, true);
@@ -366,11 +366,38 @@ public static class Scene0
         towerObject.TurretBullet = prefabs.enemyBullet.gameObject;
         towerObject.TowerCursor = Go("TowerCursor", tower.transform, 0, 8, 0).transform;
 
+        // A soldier guards the tower: Invector AI with a rifle held as a melee weapon, its stats
+        // from the mob sheet. The guards keep their posts, far from the start points.
+        GameObject soldier = Go("Soldier", root, -65, 0, 5, "Enemy");
+        var soldierAi = soldier.AddComponent<v_AIController>();
+        soldierAi.maxDetectDistance = 25f;
+        soldierAi.distanceToLostTarget = 35f;
+        soldier.AddComponent<Animator>();
+        soldier.AddComponent<Rigidbody>().isKinematic = true;
+        Box(soldier, 0.8f);
+        soldier.AddComponent<NavMeshAgent>();
+        var soldierMelee = soldier.AddComponent<vMeleeManager>();
+        var rifle = Go("SoldierGun", soldier.transform, 0, 1.2f, 0.3f).AddComponent<vMeleeWeapon>();
+        rifle.distanceToAttack = 20f;
+        soldier.AddComponent<vShooterManager>().rWeapon = rifle.gameObject.AddComponent<vShooterWeapon>();
+        var soldierGun = soldier.AddComponent<BotShootWeapon>();
+        soldierGun.weaponType = MobWeaponType.RIFLE;
+        soldierGun.BulletPrefab = prefabs.enemyBullet.gameObject;
+        soldierGun.BulletPoint = Go("BulletPoint", soldier.transform, 0, 1.2f, 0.6f).transform;
+        soldierGun.weapon = rifle;
+        soldierGun.meleeManager = soldierMelee;
+        soldierGun.aiController = soldierAi;
+        soldier.AddComponent<SoldierStats>().mobWeaponType = MobWeaponType.RIFLE;
+        var soldierDead = soldier.AddComponent<BotDead>();
+        soldierDead.mobType = MobType.STALKER;
+        soldierDead.deadType = DeadType.PARTICLE;
+        soldierDead.DeadParticle = prefabs.deathBurst;
+        soldier.AddComponent<BotSoundEffects>().BotAttackSound = SoundType.RIFLE_SHOT;
+
         // A boss zombie far in the north, with its name over its head.
         v_AIController boss = Zombie("BossZombie", root, false);
         boss.transform.position = new Vector3(60, 0, 120);
         boss.maxHealth = 150f;
-        boss.pathArea = w.waypoints;
         GameObject bossLabel = Go("BossName", boss.transform, 0, 3, 0);
         bossLabel.AddComponent<BossNameUI>().BossNameText = bossLabel.AddComponent<Text>();
 
@@ -401,7 +428,7 @@ public static class Scene0
         GameObject body = Go("Player", tag: "Player");
         p.controller = body.AddComponent<vThirdPersonController>();
         body.AddComponent<Animator>();
-        body.AddComponent<Rigidbody>();
+        body.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation;
         Box(body, 0.8f);
         var shooter = body.AddComponent<vShooterManager>();
         var ammo = body.AddComponent<vAmmoManager>();

@@ -119,6 +119,9 @@ public class BotShootWeapon : MonoBehaviour
 
     public void SetStats()
     {
+        if (BotsStatsLoader.Instance.mobsStats.ContainsKey(weaponType))
+            mobData = BotsStatsLoader.Instance.mobsStats[weaponType];
+
         if (weapon && meleeManager)
         {
             // Removing before adding keeps one listener even when SetStats runs more than once.

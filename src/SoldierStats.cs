@@ -23,6 +23,13 @@ public class SoldierStats : MonoBehaviour {
             shooterWeapon = shooterManager.rWeapon;
 	}
 
+    void Start()
+    {
+        MobCloudData data;
+        if (BotsStatsLoader.Instance.mobsStats.TryGetValue(mobWeaponType, out data))
+            SetSoldierStats(ref data);
+    }
+
     public void SetSoldierStats(ref MobCloudData data)
     {
         if (data != null)

@@ -79,6 +79,14 @@ public class TowerObject : MonoBehaviour {
 
         if(TowerCursor)
         towerCursorVector = new Vector3(selfTransform.position.x, TowerCursor.position.y, selfTransform.position.z);
+
+        if (MenuManager.Instance)
+        {
+            // Each round starts one check; one left running from the last round is stopped first.
+            MenuManager.Instance.startGameAction += StopChecking;
+            MenuManager.Instance.startGameAction += StartChecking;
+            MenuManager.Instance.stopGameAction += StopChecking;
+        }
 	}
 
     public void StartChecking()

@@ -78,6 +78,17 @@ public class TurretObject : MonoBehaviour, vIMeleeFighter, vIAttackReceiver {
         }
     }
 
+    private void Start()
+    {
+        if (MenuManager.Instance)
+        {
+            // Each round starts one check; one left running from the last round is stopped first.
+            MenuManager.Instance.startGameAction += StopChecking;
+            MenuManager.Instance.startGameAction += StartChecking;
+            MenuManager.Instance.stopGameAction += StopChecking;
+        }
+    }
+
     public void StartChecking()
     {
         if (vThirdPersonController.instance)

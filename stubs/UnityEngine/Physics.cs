@@ -12,7 +12,7 @@ namespace UnityEngine
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 
     [Flags]
-    public enum RigidbodyConstraints { None = 0, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
+    public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
 
     public struct RaycastHit
     {
@@ -62,6 +62,12 @@ namespace UnityEngine
         public bool isKinematic;
         public bool useGravity = true;
         public RigidbodyConstraints constraints = RigidbodyConstraints.None;
+
+        /// <summary>The velocity with the frozen axes taken out.</summary>
+        internal Vector3 Free(Vector3 v) => new Vector3(
+            constraints.HasFlag(RigidbodyConstraints.FreezePositionX) ? 0 : v.x,
+            constraints.HasFlag(RigidbodyConstraints.FreezePositionY) ? 0 : v.y,
+            constraints.HasFlag(RigidbodyConstraints.FreezePositionZ) ? 0 : v.z);
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
@@ -140,7 +146,7 @@ namespace UnityEngine
                 if (!g.activeInHierarchy) continue;
                 foreach (Component c in g.components.ToArray())
                 {
-                    if (c is Rigidbody rb && !rb.isKinematic && rb.velocity.sqrMagnitude > 0) g.transform.position += rb.velocity * dt;
+                    if (c is Rigidbody rb && !rb.isKinematic && rb.velocity.sqrMagnitude > 0) g.transform.position += rb.Free(rb.velocity) * dt;
                     else if (c is AI.NavMeshAgent agent) agent.Move(dt);
                 }
             }

@@ -158,6 +158,25 @@ public class Commands
         }
     }
 
+    /// <summary>A component's public values: numbers, flags, texts, vectors and the names of what it points at.</summary>
+    static string Fields(MonoBehaviour m)
+    {
+        var values = new List<string>();
+        foreach (var f in m.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+        {
+            object v = f.GetValue(m);
+            string text = v switch
+            {
+                float x => x.ToString("0.##", CultureInfo.InvariantCulture),
+                bool or int or string or Enum or Vector3 or Vector2 => v.ToString(),
+                UnityEngine.Object o => o ? o.name : "none",
+                _ => null
+            };
+            if (text != null) values.Add(f.Name + " " + text);
+        }
+        return values.Count == 0 ? "" : ": " + string.Join(", ", values);
+    }
+
     void ShowObject(GameObject g)
     {
         output.WriteLine($"{g.name}: {(g.activeInHierarchy ? "shown" : "hidden")}, at {g.transform.position}, tag {g.tag}");
@@ -172,6 +191,7 @@ public class Commands
                 vCharacter ch => $" health {ch.currentHealth:0}/{ch.maxHealth:0}",
                 AudioSource a => " clip " + (a.clip ? a.clip.name : "none") + (a.isPlaying ? ", playing" : "") + ", volume " + a.volume.ToString("0.##", CultureInfo.InvariantCulture),
                 Renderer r => r.gameObject.activeInHierarchy ? " shown" : " hidden",
+                MonoBehaviour m => Fields(m),
                 _ => ""
             };
             output.WriteLine("  " + c.GetType().Name + detail);

@@ -575,7 +575,8 @@ public static class Scene0
         Tap("PlayButton", first.transform, menu.CheckAndPlay);
         Tap("MenuShopButton", first.transform, menu.OpenShop);
         Text menuMoney = Label("MoneyText", first.transform);
-        var privacy = Tap("PrivacyButton", first.transform);
+        // Hidden in the scene; CheckPlatform shows it where the platform wants it.
+        var privacy = Tap("PrivacyButton", first.transform, active: false);
         var privacyEvent = privacy.gameObject.AddComponent<SendFlurryEvent>();
         privacy.onClick.AddListener(() => privacyEvent.SetStringEvent("Tap Privacy Policy"));
         var license = first.AddComponent<LicenseManager>();
@@ -587,6 +588,7 @@ public static class Scene0
         var soundPanel = Ui("SoundPanel", first.transform).AddComponent<SoundPanel>();
         soundPanel.musicSlider = Ui("MusicSlider", soundPanel.transform).AddComponent<Slider>();
         soundPanel.soundSlider = Ui("SoundSlider", soundPanel.transform).AddComponent<Slider>();
+        soundPanel.musicSlider.value = soundPanel.soundSlider.value = 1f;
         soundPanel.musicButton = Tap("MusicButton", soundPanel.transform);
         soundPanel.soundButton = Tap("SoundButton", soundPanel.transform);
         soundPanel.buttonOn = Art("sound_on");

@@ -27,6 +27,15 @@ public sealed class Session : IDisposable
 
     public string SavePath => Path.Combine(Folder, "data.json");
 
+    /// <summary>Quits and starts the game again on the same save folder.</summary>
+    public void Restart()
+    {
+        var errors = Host.Errors.ToArray();
+        Host.Reset();
+        Assert.Empty(errors);
+        Commands.Start();
+    }
+
     /// <summary>A save at the given level and mission; fields not named keep the scene's defaults.</summary>
     public static string Save(int level = 1, int mission = 0, int money = 0) =>
         $"{{\"LEVEL\":{level},\"MISSION\":{mission},\"MONEY\":{money}}}";

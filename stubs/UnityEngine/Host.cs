@@ -16,6 +16,8 @@ namespace UnityEngine
 
         internal static readonly List<GameObject> Live = new List<GameObject>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        /// <summary>Every MonoBehaviour made, in creation order, for the Update and LateUpdate passes.</summary>
+        internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly Dictionary<int, Action> scenes = new Dictionary<int, Action>();
         static readonly List<Component> pendingStart = new List<Component>();
         static readonly List<Object> pendingDestroy = new List<Object>();
@@ -57,6 +59,8 @@ namespace UnityEngine
             foreach (GameObject g in Live.Where(g => g.transform.parent == null).ToList()) DestroyNow(g);
             coroutines.Clear(); pendingStart.Clear(); pendingDestroy.Clear(); timedDestroy.Clear();
             awoken.Clear(); enabledCalled.Clear(); started.Clear(); Errors.Clear();
+            behaviours.RemoveAll(b => b.destroyed);
+            Physics.Prune();
             pendingScene = null;
             Time.Restart();
         }
@@ -98,11 +102,13 @@ namespace UnityEngine
 
         static void CallAll(string message)
         {
-            foreach (GameObject g in Live.ToArray())
+            behaviours.RemoveAll(b => b.destroyed);
+            Dictionary<Type, MethodInfo> methods = Messages.Of(message);
+            foreach (MonoBehaviour b in behaviours.ToArray())
             {
-                if (!g.activeInHierarchy) continue;
-                foreach (Component c in g.components.ToArray())
-                    if (c is Behaviour b && b.isActiveAndEnabled && started.Contains(c)) Messages.Call(c, message);
+                MethodInfo m = Messages.Find(methods, b.GetType(), message);
+                if (m != null && !b.destroyed && b.enabled && started.Contains(b) && b.gameObject.activeInHierarchy)
+                    Messages.Invoke(b, m, null);
             }
         }
 
@@ -276,29 +282,37 @@ namespace UnityEngine
     /// <summary>Finds message methods (Awake, Update, OnTriggerEnter...) by name, of any visibility.</summary>
     internal static class Messages
     {
-        static readonly Dictionary<(Type, string), MethodInfo> cache = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<string, Dictionary<Type, MethodInfo>> cache = new Dictionary<string, Dictionary<Type, MethodInfo>>();
 
-        internal static MethodInfo Find(Type type, string name)
+        internal static Dictionary<Type, MethodInfo> Of(string name)
         {
-            if (cache.TryGetValue((type, name), out MethodInfo m)) return m;
+            if (!cache.TryGetValue(name, out var methods)) cache[name] = methods = new Dictionary<Type, MethodInfo>();
+            return methods;
+        }
+
+        internal static MethodInfo Find(Dictionary<Type, MethodInfo> methods, Type type, string name)
+        {
+            if (methods.TryGetValue(type, out MethodInfo m)) return m;
             for (Type t = type; t != null && m == null; t = t.BaseType)
                 m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                      .Where(x => x.Name == name && x.GetParameters().Length <= 1)
                      .OrderByDescending(x => x.GetParameters().Length).FirstOrDefault();
-            return cache[(type, name)] = m;
+            return methods[type] = m;
         }
 
         internal static void Call(Component c, string name, object arg = null, bool convert = false)
         {
-            MethodInfo m = Find(c.GetType(), name);
+            MethodInfo m = Find(Of(name), c.GetType(), name);
             if (m == null) return;
             ParameterInfo[] ps = m.GetParameters();
-            object[] args = ps.Length == 0 ? null : new[] { convert ? Convert(arg, ps[0].ParameterType) : arg };
-            Host.Guard(() =>
-            {
-                try { m.Invoke(c, args); }
-                catch (TargetInvocationException e) { throw e.InnerException; }
-            });
+            Invoke(c, m, ps.Length == 0 ? null : new[] { convert ? Convert(arg, ps[0].ParameterType) : arg });
+        }
+
+        /// <summary>An exception thrown by the game is logged, as Unity does, and play goes on.</summary>
+        internal static void Invoke(Component c, MethodInfo m, object[] args)
+        {
+            try { m.Invoke(c, args); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
 
         /// <summary>A typed value (text from the host) as the parameter's type; none gives the type's default.</summary>

@@ -183,6 +183,8 @@ namespace UnityEngine
     {
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
+        public MonoBehaviour() { Host.behaviours.Add(this); }
+
         /// <summary>Runs to the first yield at once. On an inactive object nothing runs, as in Unity.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -240,14 +242,15 @@ namespace UnityEngine
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
         internal bool done;
-        float resumeScaled = float.NegativeInfinity, resumeUnscaled = float.NegativeInfinity;
+        double resumeScaled = double.NegativeInfinity, resumeUnscaled = double.NegativeInfinity;
         int resumeFrame;
         Coroutine waitingFor;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; this.routine = routine; }
 
-        internal bool Ready => !done && Time.frameCount >= resumeFrame && Time.time >= resumeScaled
-                               && Time.unscaledTime >= resumeUnscaled && (waitingFor == null || waitingFor.done);
+        // A wait ends on the first frame at or past its time; the margin absorbs rounding of 0.02 s frames.
+        internal bool Ready => !done && Time.frameCount >= resumeFrame && Time.Scaled + 1e-6 >= resumeScaled
+                               && Time.Unscaled + 1e-6 >= resumeUnscaled && (waitingFor == null || waitingFor.done);
 
         internal void Step()
         {
@@ -257,12 +260,12 @@ namespace UnityEngine
             catch { Stop(); throw; }
             if (!more) { Stop(); return; }
             resumeFrame = Time.frameCount + 1;
-            resumeScaled = resumeUnscaled = float.NegativeInfinity;
+            resumeScaled = resumeUnscaled = double.NegativeInfinity;
             waitingFor = null;
             switch (routine.Current)
             {
-                case WaitForSeconds w: resumeScaled = Time.time + w.seconds; break;
-                case WaitForSecondsRealtime r: resumeUnscaled = Time.unscaledTime + r.seconds; break;
+                case WaitForSeconds w: resumeScaled = Time.Scaled + w.seconds; break;
+                case WaitForSecondsRealtime r: resumeUnscaled = Time.Unscaled + r.seconds; break;
                 case Coroutine c: waitingFor = c; break;
             }
         }

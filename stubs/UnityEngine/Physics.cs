@@ -25,6 +25,8 @@ namespace UnityEngine
 
     public class Collider : Component
     {
+        public Collider() { Physics.colliders.Add(this); }
+
         [SerializeField] bool enabledFlag = true;
         public bool enabled { get => enabledFlag; set => enabledFlag = value; }
         public bool isTrigger;
@@ -57,6 +59,8 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
+        public Rigidbody() { Physics.movers.Add(this); }
+
         public Vector3 velocity = Vector3.zero;
         public float mass = 1f;
         public bool isKinematic;
@@ -84,6 +88,15 @@ namespace UnityEngine
     public static class Physics
     {
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+        /// <summary>Every collider, body and agent made, so a step need not search the scene.</summary>
+        internal static readonly List<Collider> colliders = new List<Collider>();
+        internal static readonly List<Component> movers = new List<Component>();
+
+        internal static void Prune()
+        {
+            colliders.RemoveAll(c => c.destroyed);
+            movers.RemoveAll(c => c.destroyed);
+        }
 
         public static bool Linecast(Vector3 start, Vector3 end) => Linecast(start, end, out _);
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = -1,
@@ -97,8 +110,7 @@ namespace UnityEngine
             int layerMask = -1, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
             Cast(origin, direction.normalized, maxDistance, out hitInfo, layerMask, queryTriggerInteraction);
 
-        static IEnumerable<Collider> Colliders() =>
-            Host.Live.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.Live);
+        static IEnumerable<Collider> Colliders() => colliders.Where(c => c.Live);
 
         static bool Cast(Vector3 origin, Vector3 dir, float length, out RaycastHit hit, int mask, QueryTriggerInteraction q)
         {
@@ -141,31 +153,30 @@ namespace UnityEngine
         /// <summary>One physics step: bodies and agents move, then trigger pairs are found.</summary>
         internal static void Step(float dt)
         {
-            foreach (GameObject g in Host.Live.ToArray())
+            Prune();
+            foreach (Component c in movers.ToArray())
             {
-                if (!g.activeInHierarchy) continue;
-                foreach (Component c in g.components.ToArray())
-                {
-                    if (c is Rigidbody rb && !rb.isKinematic && rb.velocity.sqrMagnitude > 0) g.transform.position += rb.Free(rb.velocity) * dt;
-                    else if (c is AI.NavMeshAgent agent) agent.Move(dt);
-                }
+                if (c.destroyed || !c.gameObject.activeInHierarchy) continue;
+                if (c is Rigidbody rb && !rb.isKinematic && rb.velocity.sqrMagnitude > 0) c.transform.position += rb.Free(rb.velocity) * dt;
+                else if (c is AI.NavMeshAgent agent) agent.Move(dt);
             }
             Triggers();
         }
 
         static void Triggers()
         {
-            List<Collider> all = Colliders().ToList();
+            // Each collider's box and body are taken once a step.
+            var all = Colliders().Select(c => (c, bounds: c.bounds, body: c.attachedRigidbody)).ToList();
             var now = new HashSet<(Collider, Collider)>();
-            foreach (Collider trigger in all.Where(c => c.isTrigger))
+            foreach (var t in all)
             {
-                Bounds tb = trigger.bounds;
-                foreach (Collider other in all)
+                if (!t.c.isTrigger) continue;
+                foreach (var o in all)
                 {
-                    if (other == trigger || (other.isTrigger && other.GetHashCode() < trigger.GetHashCode())) continue;
-                    if (trigger.attachedRigidbody == null && other.attachedRigidbody == null) continue;
-                    if (other.attachedRigidbody != null && other.attachedRigidbody == trigger.attachedRigidbody) continue;
-                    if (tb.Intersects(other.bounds)) now.Add((trigger, other));
+                    if (o.c == t.c || (o.c.isTrigger && o.c.GetHashCode() < t.c.GetHashCode())) continue;
+                    if (t.body == null && o.body == null) continue;
+                    if (o.body != null && o.body == t.body) continue;
+                    if (t.bounds.Intersects(o.bounds)) now.Add((t.c, o.c));
                 }
             }
             foreach (var pair in now.Where(p => !touching.Contains(p)).ToList()) Send(pair, "OnTriggerEnter");
@@ -198,6 +209,8 @@ namespace UnityEngine.AI
     /// <summary>Walks a straight line to its destination at its speed, facing where it goes.</summary>
     public class NavMeshAgent : Behaviour
     {
+        public NavMeshAgent() { Physics.movers.Add(this); }
+
         public float speed = 3.5f;
         public float radius = 0.5f;
         public float stoppingDistance;

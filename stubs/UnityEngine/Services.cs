@@ -14,11 +14,15 @@ namespace UnityEngine
 {
     public static class Time
     {
+        // Kept in double, so frames of 0.02 s add up to whole seconds without drift.
+        static double scaled, unscaled;
         public static float timeScale = 1f;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
+        public static float time => (float)scaled;
+        public static float unscaledTime => (float)unscaled;
+        internal static double Scaled => scaled;
+        internal static double Unscaled => unscaled;
         public static float realtimeSinceStartup => unscaledTime;
         public static float fixedDeltaTime = 0.02f;
         public static int frameCount { get; private set; }
@@ -27,15 +31,16 @@ namespace UnityEngine
         {
             frameCount++;
             unscaledDeltaTime = frame;
-            unscaledTime += frame;
+            unscaled += frame;
             deltaTime = frame * timeScale;
-            time += deltaTime;
+            scaled += (double)frame * timeScale;
         }
 
         internal static void Restart()
         {
             timeScale = 1f;
-            deltaTime = unscaledDeltaTime = time = unscaledTime = 0f;
+            deltaTime = unscaledDeltaTime = 0f;
+            scaled = unscaled = 0;
         }
     }
 

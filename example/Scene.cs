@@ -470,7 +470,7 @@ public static class Scene0
                 slot.UppedBodyID = 1f;
             }
             data.Add(slot);
-            ammo.ammos.Add(new vAmmo { ammoName = row.Name, ammoID = i });
+            ammo.ammos.Add(new vAmmo { ammoID = i });
         }
         p.weapons.Weapons = data.ToArray();
         p.weapons.PlayerAim = Go("PlayerAim", body.transform, 0, 0.1f, 2f);

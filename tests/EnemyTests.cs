@@ -9,13 +9,7 @@ public class EnemyTests
 {
     static v_AIController[] Zombies() => Object.FindObjectsOfType<v_AIController>().Where(z => z.name == "Zombie(Clone)").ToArray();
 
-    static Session Round(string save = "{\"HEALTH\":5}")
-    {
-        var game = new Session(save);
-        game.Play();
-        game.Do("wait 2.1");
-        return game;
-    }
+    static Session Round() => Session.Round("{\"HEALTH\":5}");
 
     [Fact]
     public void ARoundKeepsZombiesAndStalkersAroundThePlayerWhoChaseStrikeAndShoot()

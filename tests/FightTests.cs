@@ -12,13 +12,7 @@ public class FightTests
     static vAmmo PistolReserve => Session.Player.GetComponent<vAmmoManager>().ammos[3];
     static v_AIController Zombie() => Object.FindObjectsOfType<v_AIController>().First(z => z.name == "Zombie(Clone)" && !z.isDead);
 
-    static Session Round(string save = null)
-    {
-        var game = new Session(save);
-        game.Play();
-        game.Do("wait 3");
-        return game;
-    }
+    static Session Round(string save = null) => Session.Round(save);
 
     [Fact]
     public void GunAndKnifeKillWhatIsInFrontReloadTakesTheGunsTimeAndTheButtonsFollow()

@@ -40,6 +40,15 @@ public sealed class Session : IDisposable
     public static string Save(int level = 1, int mission = 0, int money = 0) =>
         $"{{\"LEVEL\":{level},\"MISSION\":{mission},\"MONEY\":{money}}}";
 
+    /// <summary>A round under way: played, and run past the first pass that brings the bots.</summary>
+    public static Session Round(string save = null)
+    {
+        var game = new Session(save);
+        game.Play();
+        game.Do("wait 2.1");
+        return game;
+    }
+
     /// <summary>Taps Play and taps through the tutorial when it shows.</summary>
     public void Play()
     {

@@ -10,9 +10,7 @@ public class WorldTests
     /// <summary>A round with the bots standing still, so the player can walk about.</summary>
     static Session QuietRound(string save = null)
     {
-        var game = new Session(save);
-        game.Play();
-        game.Do("wait 2.1");
+        var game = Session.Round(save);
         foreach (v_AIController z in Object.FindObjectsOfType<v_AIController>()) { z.enabled = false; z.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled = false; }
         foreach (EnemyBot s in Object.FindObjectsOfType<EnemyBot>()) s.gameObject.SetActive(false);
         return game;

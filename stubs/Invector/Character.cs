@@ -4,7 +4,6 @@
 // Horizontal/Vertical virtual axes; the zombie AI (v_AIController) patrols, chases and attacks.
 using System;
 using System.Collections.Generic;
-using Invector.EventSystems;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.Events;
@@ -117,7 +116,7 @@ namespace Invector
 {
     using Invector.CharacterController;
 
-    public enum InputDevice { MouseKeyboard, Joystick, Mobile }
+    public enum InputDevice { MouseKeyboard, Mobile }
 
     /// <summary>The input settings shared by the controllers.</summary>
     public class vInput
@@ -185,7 +184,7 @@ namespace Invector
 
     public class v_AIMotor : vCharacter
     {
-        public enum AIStates { Idle, PatrolSubPoints, PatrolWaypoints, Chase }
+        public enum AIStates { Idle, PatrolWaypoints, Chase }
 
         public AIStates currentState = AIStates.PatrolWaypoints;
         [HideInInspector] public Transform target;
@@ -224,7 +223,7 @@ namespace Invector
     /// maxDetectDistance and drops it beyond distanceToLostTarget, stops at chaseStopDistance and
     /// attacks through its vMeleeManager, resting min..maxTimeToAttack after maxAttackCount attacks.
     /// </summary>
-    public class v_AIController : v_AIMotor, vIMeleeFighter
+    public class v_AIController : v_AIMotor
     {
         vMeleeManager meleeManager;
         int attackCount;
@@ -311,18 +310,6 @@ namespace Invector
             }
             if (animator) animator.SetFloat("InputVertical", moving ? moveSpeed : 0f);
         }
-
-        public bool isBlocking => false;
-        public bool isAttacking => Time.time < nextAttack;
-        public bool isArmed => meleeManager && meleeManager.rightWeapon;
-        public vCharacter character => this;
-        public void OnEnableAttack() { }
-        public void OnDisableAttack() { }
-        public void ResetAttackTriggers() { }
-        public void BreakAttack(int breakAtkID) { }
-        public void OnRecoil(int recoilID) { }
-        Transform vIMeleeFighter.transform => transform;
-        GameObject vIMeleeFighter.gameObject => gameObject;
     }
 
     /// <summary>Locks the nearest living enemy in range when toggled (the lock-on button), and lets it go.</summary>

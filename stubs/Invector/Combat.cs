@@ -29,12 +29,8 @@ public class vDamage
     }
 }
 
-public class vHitInfo
-{
-    public vMeleeWeapon attackObject;
-    public Collider targetCollider;
-    public Vector3 hitPoint;
-}
+/// <summary>What a melee hit struck, handed to onDamageHit listeners.</summary>
+public class vHitInfo { }
 
 public enum vMeleeType { OnlyDefense, OnlyAttack, AttackAndDefense }
 
@@ -92,7 +88,7 @@ public class vMeleeWeapon : MonoBehaviour
         vIMeeleFighterHelper.ApplyDamage(target.gameObject, hit, holder.GetComponent<vIMeleeFighter>());
         ApplyDamageAction?.Invoke();
         if (meleeManager)
-            meleeManager.onDamageHit.Invoke(new vHitInfo { attackObject = this, targetCollider = target.GetComponent<Collider>(), hitPoint = hit.hitPosition });
+            meleeManager.onDamageHit.Invoke(new vHitInfo());
     }
 }
 
@@ -203,7 +199,6 @@ namespace Invector.CharacterController
     [Serializable]
     public class vAmmo
     {
-        public string ammoName;
         public int ammoID;
         /// <summary>Rounds in reserve, outside the clip.</summary>
         public int count;

@@ -31,10 +31,6 @@ namespace UnityEngine
 
         public static IReadOnlyList<GameObject> Objects => Live;
 
-        /// <summary>The first object of that name, active or not.</summary>
-        public static GameObject Find(string name) => Live.FirstOrDefault(g => g.name == name && g.activeInHierarchy)
-                                                       ?? Live.FirstOrDefault(g => g.name == name);
-
         public static void RegisterScene(int index, Action build) => scenes[index] = build;
 
         internal static void RequestLoad(int index) => pendingScene = index;

@@ -9,7 +9,6 @@ namespace UnityEngine
     public class Sprite : Object { }
     public class Material : Object { }
     public class Avatar : Object { }
-    public class Texture : Object { }
 
     public class AudioClip : Object
     {
@@ -27,10 +26,6 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => parameters[name] = value;
         public void SetBool(string name, bool value) => parameters[name] = value;
         public void SetTrigger(string name) => parameters[name] = true;
-        public void ResetTrigger(string name) => parameters[name] = false;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
         /// <summary>Binds the avatar again; the parameters stay.</summary>
         public void Rebind() { }
     }

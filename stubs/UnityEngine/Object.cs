@@ -56,7 +56,6 @@ namespace UnityEngine
         public int layer;
         public bool isStatic;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] types)
         {
             this.name = name;
@@ -110,7 +109,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
@@ -154,7 +152,6 @@ namespace UnityEngine
         public string tag { get => go.tag; set => go.tag = value; }
         public bool CompareTag(string t) => go.CompareTag(t);
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
@@ -244,13 +241,12 @@ namespace UnityEngine
         internal bool done;
         double resumeScaled = double.NegativeInfinity, resumeUnscaled = double.NegativeInfinity;
         int resumeFrame;
-        Coroutine waitingFor;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; this.routine = routine; }
 
         // A wait ends on the first frame at or past its time; the margin absorbs rounding of 0.02 s frames.
         internal bool Ready => !done && Time.frameCount >= resumeFrame && Time.Scaled + 1e-6 >= resumeScaled
-                               && Time.Unscaled + 1e-6 >= resumeUnscaled && (waitingFor == null || waitingFor.done);
+                               && Time.Unscaled + 1e-6 >= resumeUnscaled;
 
         internal void Step()
         {
@@ -261,12 +257,10 @@ namespace UnityEngine
             if (!more) { Stop(); return; }
             resumeFrame = Time.frameCount + 1;
             resumeScaled = resumeUnscaled = double.NegativeInfinity;
-            waitingFor = null;
             switch (routine.Current)
             {
                 case WaitForSeconds w: resumeScaled = Time.Scaled + w.seconds; break;
                 case WaitForSecondsRealtime r: resumeUnscaled = Time.Unscaled + r.seconds; break;
-                case Coroutine c: waitingFor = c; break;
             }
         }
 

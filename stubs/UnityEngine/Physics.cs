@@ -8,11 +8,11 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum ForceMode { Force, Impulse, VelocityChange }
+    public enum QueryTriggerInteraction { UseGlobal, Ignore }
 
     [Flags]
-    public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
+    public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotation = 112 }
 
     public struct RaycastHit
     {
@@ -64,7 +64,6 @@ namespace UnityEngine
         public Vector3 velocity = Vector3.zero;
         public float mass = 1f;
         public bool isKinematic;
-        public bool useGravity = true;
         public RigidbodyConstraints constraints = RigidbodyConstraints.None;
 
         /// <summary>The velocity with the frozen axes taken out.</summary>
@@ -79,7 +78,6 @@ namespace UnityEngine
             {
                 case ForceMode.VelocityChange: velocity += force; break;
                 case ForceMode.Impulse: velocity += force / mass; break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
                 default: velocity += force / mass * Time.fixedDeltaTime; break;
             }
         }
@@ -224,12 +222,7 @@ namespace UnityEngine.AI
             return true;
         }
 
-        public bool hasPath => destination.HasValue;
-        public float remainingDistance => destination.HasValue ? Vector3.Distance(Flat(transform.position), Flat(destination.Value)) : 0f;
-
         public void ResetPath() => destination = null;
-
-        static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0, v.z);
 
         internal void Move(float dt)
         {

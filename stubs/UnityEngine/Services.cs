@@ -18,7 +18,6 @@ namespace UnityEngine
         static double scaled, unscaled;
         public static float timeScale = 1f;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time => (float)scaled;
         public static float unscaledTime => (float)unscaled;
         internal static double Scaled => scaled;
@@ -30,7 +29,6 @@ namespace UnityEngine
         internal static void Advance(float frame)
         {
             frameCount++;
-            unscaledDeltaTime = frame;
             unscaled += frame;
             deltaTime = frame * timeScale;
             scaled += (double)frame * timeScale;
@@ -39,7 +37,7 @@ namespace UnityEngine
         internal static void Restart()
         {
             timeScale = 1f;
-            deltaTime = unscaledDeltaTime = 0f;
+            deltaTime = 0f;
             scaled = unscaled = 0;
         }
     }
@@ -68,7 +66,6 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width = 1920;
         public static int height = 1080;
     }
 
@@ -110,9 +107,6 @@ namespace UnityEngine
             Values.TryGetValue(key, out object v) ? System.Convert.ToInt32(v) : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) =>
             Values.TryGetValue(key, out object v) ? System.Convert.ToSingle(v) : defaultValue;
-        public static string GetString(string key, string defaultValue = "") =>
-            Values.TryGetValue(key, out object v) ? v.ToString() : defaultValue;
-        public static void Save() { }
     }
 
     /// <summary>Handed on to Newtonsoft.Json with Unity's field rules (public or [SerializeField] fields).</summary>
@@ -125,7 +119,6 @@ namespace UnityEngine
         };
 
         public static string ToJson(object obj) => JsonConvert.SerializeObject(obj, settings);
-        public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, settings);
         public static void FromJsonOverwrite(string json, object objectToOverwrite) =>
             JsonConvert.PopulateObject(json, objectToOverwrite, settings);
 
@@ -274,7 +267,7 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public class AsyncOperation { public bool isDone; }
+    public class AsyncOperation { }
 
     public static class SceneManager
     {

@@ -83,7 +83,11 @@ namespace UnityEngine
             Physics.Step(Time.deltaTime);
             CallAll("Update");
             foreach (Coroutine c in coroutines.ToArray())
-                if (c.Ready) Guard(c.Step);
+            {
+                if (!c.Ready) continue;
+                try { c.Step(); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
             coroutines.RemoveAll(c => c.done);
             CallAll("LateUpdate");
             foreach (var t in timedDestroy.Where(t => Time.time >= t.at).ToList())
@@ -106,12 +110,6 @@ namespace UnityEngine
                 if (m != null && !b.destroyed && b.enabled && started.Contains(b) && b.gameObject.activeInHierarchy)
                     Messages.Invoke(b, m, null);
             }
-        }
-
-        internal static void Guard(Action a)
-        {
-            try { a(); }
-            catch (Exception e) { Debug.LogException(e); }
         }
 
         internal static void Register(GameObject g) => Live.Add(g);

@@ -179,7 +179,7 @@ public class Commands
 
     void ShowObject(GameObject g)
     {
-        output.WriteLine($"{g.name}: {(g.activeInHierarchy ? "shown" : "hidden")}, at {g.transform.position}, tag {g.tag}");
+        output.WriteLine($"{g.name}: {(g.activeInHierarchy ? "shown" : "hidden")}, at {g.transform.position}, rotation {g.transform.eulerAngles}, tag {g.tag}");
         foreach (Component c in g.GetComponents<Component>())
         {
             string detail = c switch

@@ -729,9 +729,11 @@ public static class Scene0
         Tap("GameShopButton", g, menu.OpenShop);
         Tap("CameraButton", g, camChanger.ChangeCam);
         Button lockOnButton = Tap("LockOnButton", g, player.lockOn.ToggleLockOn);
-        Picture("LockOnCooldown", lockOnButton.transform).gameObject.AddComponent<btnCd>();
+        var lockOnCooldown = Picture("LockOnCooldown", lockOnButton.transform).gameObject.AddComponent<btnCd>();
+        lockOnButton.onClick.AddListener(() => lockOnCooldown.SetTimer(2f));
         var joystick = Ui("Joystick", g).AddComponent<Joystick>();
         var forward = Ui("ForwardControls", g).AddComponent<AdditionalControls>();
+        player.controller.forwardAxisName = forward.axisName;
         Ui("ForwardButton", forward.transform).AddComponent<ControlsButton>().forward = true;
         Ui("BackwardButton", forward.transform).AddComponent<ControlsButton>();
         GameObject cameraPanel = Ui("CameraPanel", g);
@@ -750,6 +752,7 @@ public static class Scene0
         Tap("PauseShopButton", pausePanel.transform, menu.OpenShop);
         ui.PauseMissionText = Label("PauseMissionText", pausePanel.transform);
         ui.SensitivitySlider = Ui("SensitivitySlider", pausePanel.transform).AddComponent<Slider>();
+        ui.SensitivitySlider.value = joystick.sensitivity;
         ui.SensitivityButton = Tap("SensitivityButton", pausePanel.transform);
         var controls = Go("Controls").AddComponent<MeleeCombatInput>();
         controls.gameInterface = ui;
@@ -816,6 +819,8 @@ public static class Scene0
         sound.musicSource.loop = true;
         sound.soundSources = Enumerable.Range(1, 3).Select(i => Go("SoundSource" + i, sound.transform).AddComponent<AudioSource>()).ToArray();
         sound.playerOneShotSoundSource = Go("OneShotSource", sound.transform).AddComponent<AudioSource>();
+        // The one-shot source is one of the sources the sound volume governs.
+        sound.soundSources = sound.soundSources.Append(sound.playerOneShotSoundSource).ToArray();
         sound.soundPanel = soundPanel;
 
         var playerController = Go("PlayerController").AddComponent<PlayerController>();

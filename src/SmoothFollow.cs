@@ -3,6 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Camera follow: keeps the camera height above and distance behind the target, looking at it.
 /// useWallClip keeps it in front of walls between it and the target; useDamping eases it there.
+/// A drag on the ControlsPanel turns it around the target.
 /// </summary>
 public class SmoothFollow : MonoBehaviour
 {
@@ -12,13 +13,19 @@ public class SmoothFollow : MonoBehaviour
     public float damping = 5f;
     public bool useWallClip = true;
     public bool useDamping = true;
+    /// <summary>Degrees turned per unit of the camera panel's drag.</summary>
+    public float turnAngle = 90f;
+    float turn;
 
     void LateUpdate()
     {
         if (!target)
             return;
 
-        Vector3 wantedPosition = target.position + Vector3.up * height - Vector3.forward * distance;
+        // A drag on the camera panel turns the camera around the target.
+        if (ControlsPanel.Instance)
+            turn += ControlsPanel.Instance.currentVector.x * turnAngle;
+        Vector3 wantedPosition = target.position + Vector3.up * height - Quaternion.Euler(0f, turn, 0f) * Vector3.forward * distance;
 
         RaycastHit hit;
         if (useWallClip && Physics.Linecast(target.position, wantedPosition, out hit, -1, QueryTriggerInteraction.Ignore))

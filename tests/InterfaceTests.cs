@@ -18,7 +18,7 @@ public class InterfaceTests
         Assert.Equal(("MenuTheme", true), (Source("MusicSource").clip.name, Source("MusicSource").isPlaying));
         game.Do("click MenuShopButton", "click ShopCloseButton", "slider MusicSlider 0.2", "click SoundButton");
         Assert.Single(game.Output.ToString().Split('\n'), l => l.Contains("MusicSource plays MenuTheme"));
-        Assert.Equal((0.2f, 0f, "sound_off"), (Source("MusicSource").volume, Source("SoundSource1").volume, Session.Get<Image>("SoundButton").sprite.name));
+        Assert.Equal((0.2f, 0f, 0f, "sound_off"), (Source("MusicSource").volume, Source("SoundSource1").volume, Source("OneShotSource").volume, Session.Get<Image>("SoundButton").sprite.name));
 
         game.Play();
         Assert.Equal("BattleTheme", Source("MusicSource").clip.name);
@@ -42,15 +42,23 @@ public class InterfaceTests
         game.Do("joystick 0 100", "wait 1", "joystick 0 0");
         Assert.InRange(Session.Player.transform.position.z - start.z, 4.5f * 0.8f, 4.5f * 0.8f * 1.05f);
 
-        game.Do("press ForwardButton");
-        Assert.Equal(1f, CrossPlatformInputManager.GetAxis("Forward"));
-        game.Do("release ForwardButton", "press BackwardButton");
-        Assert.Equal(-1f, CrossPlatformInputManager.GetAxis("Forward"));
-        game.Do("release BackwardButton");
+        // The forward/backward buttons move along the facing (north here) at running speed.
+        start = Session.Player.transform.position;
+        game.Do("press ForwardButton", "wait 1");
+        Assert.InRange(Session.Player.transform.position.z - start.z, 4.5f, 4.5f * 1.05f);
+        game.Do("release ForwardButton", "press BackwardButton", "wait 1", "release BackwardButton");
         Assert.Equal(0f, CrossPlatformInputManager.GetAxis("Forward"));
+        Assert.InRange(Session.Player.transform.position.z - start.z, -0.2f, 0.2f);
 
+        // A drag turns the camera around the player (-0.5 x 90 degrees), and the stick's up turns with it.
         game.Do("press CameraPanel 100 100", "drag CameraPanel 208 100");
         Assert.Equal(-0.5f, Session.Get<ControlsPanel>("CameraPanel").currentVector.x, 2);
+        game.Do("release CameraPanel", "wait 2");
+        start = Session.Player.transform.position;
+        game.Do("joystick 0 100", "wait 1", "joystick 0 0");
+        Vector3 walked = (Session.Player.transform.position - start).normalized;
+        Assert.Equal(-0.71f, walked.x, 2);
+        Assert.Equal(0.71f, walked.z, 2);
         var follow = Session.Get<SmoothFollow>("MainCamera");
         game.Do("click CameraButton");
         Assert.Equal(("TopViewPoint", false, false), (follow.target.name, follow.useWallClip, follow.useDamping));
@@ -63,13 +71,14 @@ public class InterfaceTests
         game.Do("click LockOnButton");
         Assert.True(Session.Shown("LockOnParticle"));
         Assert.Same(zombie.transform, Session.Find("LockOnParticle").transform.parent);
-        game.Do("click LockOnButton");
+        Assert.False(Session.Get<Button>("LockOnButton").interactable);
+        game.Do("wait 2.1", "click LockOnButton");
         Assert.False(Session.Shown("LockOnParticle"));
 
         game.Do("click PauseButton", "click SensitivityButton");
         Assert.Equal(0f, Session.Get<Joystick>("Joystick").sensitivity);
         game.Restart();
-        Assert.Equal(0f, Session.Get<Slider>("SensitivitySlider").value);
+        Assert.Equal((0f, 0f), (Session.Get<Slider>("SensitivitySlider").value, Session.Get<Joystick>("Joystick").sensitivity));
     }
 
     [Fact]

@@ -69,6 +69,9 @@ namespace Invector.CharacterController
         public float staminaRecoveryDelay = 1f;
         public float speed = 4.5f;
         public vMovementSpeed freeSpeed = new vMovementSpeed();
+        /// <summary>The virtual axis of the forward/backward buttons: +1 ahead, -1 back.</summary>
+        public string forwardAxisName = "Forward";
+        Camera view;
 
         float lastStamina, recoveryWait;
 
@@ -100,8 +103,18 @@ namespace Invector.CharacterController
             if (body) body.velocity = Vector3.zero;
             if (isDead) return;
             var input = new Vector3(CrossPlatformInputManager.GetAxis("Horizontal"), 0f, CrossPlatformInputManager.GetAxis("Vertical"));
-            if (input.sqrMagnitude < 1e-4f) return;
+            float push = CrossPlatformInputManager.GetAxis(forwardAxisName);
+            if (input.sqrMagnitude < 1e-4f)
+            {
+                // The forward/backward buttons move along the facing, without turning.
+                if (push * push > 1e-8f) transform.position += transform.forward * (push * freeSpeed.runningSpeed * Time.deltaTime);
+                return;
+            }
             if (input.sqrMagnitude > 1f) input = input.normalized;
+            // The stick's up is the camera's facing on the ground, so it stays the screen's up.
+            if (!view) view = Camera.main;
+            Vector3 ahead = view ? new Vector3(view.transform.forward.x, 0f, view.transform.forward.z) : Vector3.forward;
+            if (ahead.sqrMagnitude > 1e-4f) input = Quaternion.LookRotation(ahead) * input;
             transform.position += input * freeSpeed.runningSpeed * Time.deltaTime;
             transform.rotation = Quaternion.LookRotation(input);
             if (animator) animator.SetFloat("InputMagnitude", input.magnitude);

@@ -616,13 +616,14 @@ public static class Scene0
         weaponShop.shopItemPrefab = prefabs.weaponPanel;
         weaponShop.rootWindowTransform = Ui("WeaponShopContent", weaponsPanel.transform).transform;
         weaponShop.rootWindowTransform.gameObject.AddComponent<GridLayoutGroup>().cellSize = new Vector2(300, 400);
-        foreach (WeaponType type in new[] { WeaponType.COLDSTEEL, WeaponType.FIREARMS })
+        weaponShop.typeButtons = new[] { WeaponType.COLDSTEEL, WeaponType.FIREARMS }.Select(type =>
         {
             var typeButton = Tap(type + "TypeButton", weaponsPanel.transform).gameObject.AddComponent<ChangeWeaponTypeButton>();
             typeButton.Type = type;
             typeButton.buttonOn = Art("type_on");
             typeButton.buttonOff = Art("type_off");
-        }
+            return typeButton;
+        }).ToArray();
 
         GameObject itemsPanel = Ui("ItemsShopPanel", shopPanel.transform);
         var helpfulShop = itemsPanel.AddComponent<HelpfulShop>();

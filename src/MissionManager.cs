@@ -34,6 +34,19 @@ public class MissionManager : MonoBehaviour
         Instance = this;
     }
 
+    private void Start()
+    {
+        // The type is told after the round's other start handlers (the tools are laid out by then).
+        if (MenuManager.Instance)
+            MenuManager.Instance.startGameAction += TellMissionType;
+    }
+
+    private void TellMissionType()
+    {
+        if (CheckMissionTypeAction != null)
+            CheckMissionTypeAction(currentMission.missionType);
+    }
+
     private MissionsList CurrentLevel()
     {
         return levels[Mathf.Clamp(SaveManager.Instance.saveCell.LEVEL - 1, 0, levels.Length - 1)];
@@ -63,9 +76,6 @@ public class MissionManager : MonoBehaviour
         Transform[] spawnPoints = missionDistricts[currentMission.currentDistrict].PlayerSpawnPoints;
         if (spawnPoints.Length > 0 && SetStartPosition != null)
             SetStartPosition(spawnPoints[UnityEngine.Random.Range(0, spawnPoints.Length)]);
-
-        if (CheckMissionTypeAction != null)
-            CheckMissionTypeAction(type);
 
         SetMissionText();
     }

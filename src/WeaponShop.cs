@@ -34,6 +34,9 @@ public class WeaponShop : Shop
     [Header("Root for content:")]
     public Transform rootWindowTransform;
 
+    [Header("Weapon type buttons:")]
+    public ChangeWeaponTypeButton[] typeButtons;
+
     //Наполнение элементами
     public override void Init()
     {
@@ -138,6 +141,9 @@ public class WeaponShop : Shop
                 itemID++;
             }
 
+            foreach (var typeButton in typeButtons)
+                typeButton.changeTypeAction += ShowWeaponType;
+
             if (initedAction != null)
                 initedAction();
         }
@@ -151,6 +157,18 @@ public class WeaponShop : Shop
             if (rectTransform)
                 rectTransform.sizeDelta = new Vector2((!gridLayout ? 400 : gridLayout.cellSize.x + gridLayout.spacing.x) * shopItemsDictionary.Count, rectTransform.sizeDelta.y);
         }
+    }
+
+    /// <summary>
+    /// Shows the cards of one weapon type only, and switches the other type buttons off.
+    /// </summary>
+    void ShowWeaponType(WeaponType type)
+    {
+        foreach (var item in shopItemsDictionary.Values)
+            item.gameObject.SetActive(item.weaponType == type);
+        foreach (var typeButton in typeButtons)
+            if (typeButton.Type != type)
+                typeButton.SwitchOff();
     }
 
     //Задаёт заранее сохранённое в магазине оружие

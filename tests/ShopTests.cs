@@ -39,6 +39,19 @@ public class ShopTests
     }
 
     [Fact]
+    public void ATypeButtonListsThatTypeOnlyAndIsTheOneLit()
+    {
+        using var game = new Session();
+        string[] Listed() => Object.FindObjectsOfType<WeaponItemPanel>().Select(p => p.ItemNameText.text).ToArray();
+        game.Do("click MenuShopButton", "click FIREARMSTypeButton");
+        Assert.Equal(new[] { "Pistol", "Shotgun", "Rifle", "SMG", "Sniper" }, Listed());
+        Assert.Equal(("type_on", "type_off"), (Sprite("FIREARMSTypeButton"), Sprite("COLDSTEELTypeButton")));
+        game.Do("click COLDSTEELTypeButton");
+        Assert.Equal(new[] { "Knife", "Bat", "Axe" }, Listed());
+        Assert.Equal(("type_off", "type_on"), (Sprite("FIREARMSTypeButton"), Sprite("COLDSTEELTypeButton")));
+    }
+
+    [Fact]
     public void AWeaponBoughtIsEquippedForItsTypeAndTheNextRoundCarriesIt()
     {
         using var game = new Session(Session.Save(money: 1500));

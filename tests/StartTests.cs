@@ -37,7 +37,8 @@ public class StartTests
         Assert.Equal(2, SaveManager.Instance.saveCell.Weapons.Count(w => w.state == 2));
         Assert.True(Session.Shown("ChangeWeaponButton"));
         Assert.Single(new[] { "Knife", "Pistol" }, n => Session.Shown(n));
-        Assert.True(Session.Shown("AXETool(Clone)"));
+        // Tools lie out in notebook missions only.
+        Assert.False(Session.Shown("AXETool(Clone)"));
         Assert.True(Session.Shown("Food(Clone)"));
 
         game.Do("click TutorialPanel", "click TutorialPanel", "click TutorialPanel", "wait 3");

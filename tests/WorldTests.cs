@@ -16,6 +16,9 @@ public class WorldTests
         return game;
     }
 
+    /// <summary>Level 3 opens with a DOWNLOAD_DATA mission, the one where the tools lie out.</summary>
+    static readonly string NotebookMission = Session.Save(level: 3);
+
     static void DropAtPlayer(Session game, BonusType type)
     {
         BonusesController.Instance.CreateBonus(type, 1, Session.Player.transform);
@@ -46,7 +49,7 @@ public class WorldTests
     [Fact]
     public void AToolOpensItsBarricadeWithUseAndTheTimerWhileThePlayerStays()
     {
-        using var game = QuietRound();
+        using var game = QuietRound(NotebookMission);
         ToolObject axe = Object.FindObjectsOfType<ToolObject>().Single(t => t.toolType == ToolType.AXE);
         GameObject barricade = GameObject.Find("BarricadeAXE");
         game.WalkTo(axe.transform.position);
@@ -69,9 +72,20 @@ public class WorldTests
     }
 
     [Fact]
+    public void ToolsLieOutInNotebookMissionsOnly()
+    {
+        using var game = Session.Round(NotebookMission);
+        Assert.True(Session.Shown("AXETool(Clone)"));
+        MissionManager.Instance.CheckMissionComplete(MissionType.DOWNLOAD_DATA);
+        game.Do("wait 2", "click NextLevelButton");
+        Assert.Equal("0 / 5", Session.Text("MissionText"));
+        Assert.False(Session.Shown("AXETool(Clone)"));
+    }
+
+    [Fact]
     public void AToolFoundTwiceOpensTwoBarricades()
     {
-        using var game = QuietRound();
+        using var game = QuietRound(NotebookMission);
         ToolObject axe = Object.FindObjectsOfType<ToolObject>().Single(t => t.toolType == ToolType.AXE);
         ToolsController.Instance.FindTool(axe);
         ToolsController.Instance.FindTool(axe);
@@ -82,7 +96,7 @@ public class WorldTests
     [Fact]
     public void TheMinimapStaysAboveThePlayerAndItsArrowPointsAtTheBarricadeUntilClose()
     {
-        using var game = QuietRound();
+        using var game = QuietRound(NotebookMission);
         Transform map = GameObject.Find("MinimapCamera").transform;
         Assert.Equal(Session.Player.transform.position + new Vector3(0, 50, 0), map.position);
 

@@ -107,14 +107,13 @@ namespace Invector.CharacterController
             if (input.sqrMagnitude < 1e-4f)
             {
                 // The forward/backward buttons move along the facing, without turning.
-                if (push * push > 1e-8f) transform.position += transform.forward * (push * freeSpeed.runningSpeed * Time.deltaTime);
+                if (push != 0f) transform.position += transform.forward * (push * freeSpeed.runningSpeed * Time.deltaTime);
                 return;
             }
             if (input.sqrMagnitude > 1f) input = input.normalized;
             // The stick's up is the camera's facing on the ground, so it stays the screen's up.
             if (!view) view = Camera.main;
-            Vector3 ahead = view ? new Vector3(view.transform.forward.x, 0f, view.transform.forward.z) : Vector3.forward;
-            if (ahead.sqrMagnitude > 1e-4f) input = Quaternion.LookRotation(ahead) * input;
+            if (view) input = Quaternion.LookRotation(new Vector3(view.transform.forward.x, 0f, view.transform.forward.z)) * input;
             transform.position += input * freeSpeed.runningSpeed * Time.deltaTime;
             transform.rotation = Quaternion.LookRotation(input);
             if (animator) animator.SetFloat("InputMagnitude", input.magnitude);

@@ -29,8 +29,8 @@ public class AdditionalControls : MonoBehaviour
     void OnEnable()
     {
         // First throws if no child matches. There must be at least one forward and one non-forward
-        // ControlsButton among the active children.
-        ControlsButton[] items = GetComponentsInChildren<ControlsButton>();
+        // ControlsButton among the children; inactive ones count, as an earlier enable may have hidden one.
+        ControlsButton[] items = GetComponentsInChildren<ControlsButton>(true);
         forwardButton = items.First(o => o.forward);
         backwardButton = items.First(o => !o.forward);
         CreateVirtualAxis();

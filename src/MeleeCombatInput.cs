@@ -25,6 +25,8 @@ public class MeleeCombatInput : MonoBehaviour
 
 		if (gameInterface && joystick)
 		{
+			// The slider fires no event when the saved value equals its own, so the joystick is set here too.
+			joystick.sensitivity = sensitivity;
 			if (gameInterface.SensitivitySlider)
 			{
 				gameInterface.SensitivitySlider.onValueChanged.AddListener(SetSensivityBySlider);

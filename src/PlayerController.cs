@@ -138,7 +138,7 @@ public class PlayerController : MonoBehaviour
 
 	public void AddEnergyDrink()
 	{
-		if (personController && SaveManager.Instance && SaveManager.Instance.saveCell && SaveManager.Instance.saveCell.ENERGY_DRINK < SaveManager.Instance.saveCell.ENERGY_DRINK_MAX && personController.currentStamina < personController.maxStamina)
+		if (personController && SaveManager.Instance && SaveManager.Instance.saveCell && SaveManager.Instance.saveCell.ENERGY_DRINK < SaveManager.Instance.saveCell.ENERGY_DRINK_MAX)
 		{
 			SaveManager.Instance.saveCell.ENERGY_DRINK++;
 			SaveManager.Instance.SaveData();
@@ -149,7 +149,7 @@ public class PlayerController : MonoBehaviour
 
 	public void AddAmmoPack()
 	{
-		if (personController && SaveManager.Instance && SaveManager.Instance.saveCell && SaveManager.Instance.saveCell.AMMO_PACK < SaveManager.Instance.saveCell.AMMO_PACK_MAX && personController.currentStamina < personController.maxStamina)
+		if (personController && SaveManager.Instance && SaveManager.Instance.saveCell && SaveManager.Instance.saveCell.AMMO_PACK < SaveManager.Instance.saveCell.AMMO_PACK_MAX)
 		{
 			SaveManager.Instance.saveCell.AMMO_PACK++;
 			SaveManager.Instance.SaveData();
@@ -379,7 +379,7 @@ public class PlayerController : MonoBehaviour
 
 			// Picks up the current controller again after death, so the bars follow the respawned
 			// character.
-			if (personController == null || personController.isDead)
+			if ((personController == null || personController.isDead) && vGameController.instance)
 			{
 				personController = vGameController.instance.currentController;
 			}

@@ -73,7 +73,7 @@ public class PlayerStatManager : MonoBehaviour
 		if (damagesArray.Length > 0)
 		{
 			int currentLength = botDamages.Count;
-			int maxLength = currentLength <= damagesArray.Length ? damagesArray.Length : currentLength;
+			int maxLength = damagesArray.Length;
 
 			for (int i = 0; i < maxLength; i++)
 			{
@@ -86,7 +86,7 @@ public class PlayerStatManager : MonoBehaviour
 		if (staminaArray.Length > 0)
 		{
 			int currentLength = staminaPunches.Count;
-			int maxLength = currentLength <= staminaArray.Length ? staminaArray.Length : currentLength;
+			int maxLength = staminaArray.Length;
 
 			for (int i = 0; i < maxLength; i++)
 			{

@@ -153,13 +153,13 @@ public class PlayerWeaponController : MonoBehaviour
 
     /// <summary>
     /// Reward grant worth three clips. With CageVolume 30 that is 90 rounds and 3 more cages on the
-    /// weapon at the current mission slot. Ammo is added only while a ranged weapon is held.
+    /// ranged weapon. Ammo is added only while a ranged weapon is held.
     /// </summary>
     public void AddAmmo()
     {
         if (currentWeapon >= 0 && SaveManager.Instance && SaveManager.Instance.saveCell && shooterManager)
         {
-            int weaponForMission = weaponsForMissionList[currentWeapon];
+            int weaponForMission = shootWeaponID;
 
             if (shooterManager.rWeapon)
             {
@@ -177,7 +177,7 @@ public class PlayerWeaponController : MonoBehaviour
                 AddAmmoAction();
 
             if (ChangeAmmoAction != null)
-                ChangeAmmoAction(weaponsDictionary[weaponID].weapon.GetComponent<vShooterWeapon>().HasAmmo());
+                ChangeAmmoAction(weaponID == meleeWeaponID || weaponsDictionary[weaponID].weapon.GetComponent<vShooterWeapon>().HasAmmo());
 
             if (LANRIDORFlurry.Instance)
             {
@@ -425,7 +425,7 @@ public class PlayerWeaponController : MonoBehaviour
         if (weaponsForMissionList.Count > 0 && weaponsDictionary.ContainsKey(selectedID))
         {
             weaponID = selectedID;
-            currentWeapon = 0;
+            currentWeapon = weaponsForMissionList.IndexOf(selectedID);
             weaponsDictionary[selectedID].weapon.gameObject.SetActive(true);
             var shooter = weaponsDictionary[selectedID].weapon.GetComponent<vShooterWeapon>();
 
@@ -497,8 +497,9 @@ public class PlayerWeaponController : MonoBehaviour
     }
 
     /// <summary>
-    /// A partly used clip that is being put away is credited back as one whole saved pack. This
-    /// must run before the switch so it reads the outgoing weapon.
+    /// A partly used clip that is being put away is credited back as one whole saved pack, and its
+    /// rounds go back to the reserve, so taking the gun up again reloads it from there. This must
+    /// run before the switch so it reads the outgoing weapon.
     /// </summary>
     private void CheckCurrentWeapon()
     {
@@ -513,6 +514,8 @@ public class PlayerWeaponController : MonoBehaviour
             {
                 SaveManager.Instance.saveCell.AMMO_PACK++;
                 SaveManager.Instance.SaveData();
+                if (ammo != null) ammo.count += remainAmmo;
+                shooterManager.rWeapon.ammoCount = 0;
             }
         }
     }
@@ -591,17 +594,17 @@ public class PlayerWeaponController : MonoBehaviour
 
                 if (shooter)
                 {
-                    shooter.projectile.GetComponent<vProjectileControl>().forceMultiplier = 100f * weaponShop.weaponsDictionary[currentWeapon].BulletSpeed;
+                    shooter.projectile.GetComponent<vProjectileControl>().forceMultiplier = 100f * weaponShop.weaponsDictionary[weaponID].BulletSpeed;
 
                 }
 
                 if (tpc)
                 {
                     tpc.animator.SetInteger("WeaponID", Weapons[weaponID].WeaponID);
-                    tpc.animator.SetFloat("UpperBody_ID", Weapons[weaponID].UppedBodyID);
+                    tpc.animator.SetFloat("UpperBody_ID", shooter == null ? Weapons[weaponID].UppedBodyID : shooter.upperBodyID);
                 }
                 // An empty clip is refilled immediately when switching to it.
-                if (shooterManager && shooterManager.rWeapon.ammoCount == 0)
+                if (shooterManager && shooterManager.rWeapon && shooterManager.rWeapon.ammoCount == 0)
                     ReloadAmmo(true);
 
                 StartCoroutine(WeaponChanged());
@@ -644,8 +647,9 @@ public class PlayerWeaponController : MonoBehaviour
 
             if (tpc)
             {
+                var rangedWeapon = weaponsDictionary[weaponID].weapon.GetComponent<vShooterWeapon>();
                 tpc.animator.SetInteger("WeaponID", Weapons[weaponID].WeaponID);
-                tpc.animator.SetFloat("UpperBody_ID", Weapons[weaponID].UppedBodyID);
+                tpc.animator.SetFloat("UpperBody_ID", rangedWeapon == null ? Weapons[weaponID].UppedBodyID : rangedWeapon.upperBodyID);
             }
 
             if (weaponID == shootWeaponID)

@@ -215,10 +215,10 @@ public class vEnemyProjectileControl : MonoBehaviour
                                 Destroy(gameObject);
                             }
 
-                            // This nets to maxDamage*lostDamage/100 in integer math. For example,
-                            // 40 with lostDamage 25 becomes 10.
-                            maxDamage -= maxDamage - ((maxDamage * bli.lostDamage) / 100);
-                            minDamage -= minDamage - ((minDamage * bli.lostDamage) / 100);
+                            // lostDamage is the percent lost, in integer math. For example, 40 with
+                            // lostDamage 25 becomes 30.
+                            maxDamage -= (maxDamage * bli.lostDamage) / 100;
+                            minDamage -= (minDamage * bli.lostDamage) / 100;
 
                             if (maxDamage < 0)
                                 maxDamage = 0;
@@ -267,6 +267,8 @@ public class vEnemyProjectileControl : MonoBehaviour
 
                         onDestroyEvent.Invoke(this);
                     }                    
+                    // One hit a frame: the other casts still start before this surface.
+                    break;
                 }
                 else
                 {

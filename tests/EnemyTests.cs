@@ -153,15 +153,20 @@ public class EnemyTests
         game.Do("wait 1");
         Assert.Equal(175f, Session.Player.currentHealth);
 
-        // A crate that keeps half the damage and lets the bullet through, then the player.
+        // A bullet grazing the player's side is reached by more than one of its casts, and hits once.
+        Fire(target + new Vector3(-0.6f, 0, 6.3f), 10, 10);
+        game.Do("wait 1");
+        Assert.Equal(165f, Session.Player.currentHealth);
+
+        // A crate that takes a quarter of the damage and lets the bullet through, then the player.
         var settings = ScriptableObject.CreateInstance<Invector.vCharacterController.vActions.vBulletLifeSettings>();
-        settings.bulletLifeList.Add(new Invector.vCharacterController.vActions.vBulletLifeInfo { tags = { "Wood" }, lostLife = 40, lostDamage = 50, maxThicknessToCross = 2f });
+        settings.bulletLifeList.Add(new Invector.vCharacterController.vActions.vBulletLifeInfo { tags = { "Wood" }, lostLife = 40, lostDamage = 25, maxThicknessToCross = 2f });
         GameObject crate = GameObject.Find("Crate");
         crate.tag = "Wood";
         crate.transform.position = target + new Vector3(0, -1, 3);
         var shot = Fire(target + new Vector3(0, 0, 6), 20, 20);
         shot.bulletLifeSettings = settings;
         game.Do("wait 0.2");
-        Assert.Equal((10, 60), (shot.maxDamage, shot.bulletLife));
+        Assert.Equal((15, 60), (shot.maxDamage, shot.bulletLife));
     }
 }

@@ -71,6 +71,10 @@ public class FightTests
         game.Do("press ShootButton", "wait 3.5", "release ShootButton", "click ReloadButton", "wait 1.3");
         Assert.Equal((12, 12, packs - 1), (Pistol.ammoCount, PistolReserve.count, SaveManager.Instance.saveCell.AMMO_PACK));
         Assert.False(Session.Shown("AddAmmoPanel"));
+
+        // A part-used clip put away goes back to the reserve with its pack: switching back and forth makes no packs.
+        game.Do("press ShootButton", "wait 0.5", "release ShootButton", "click ChangeWeaponButton", "wait 1.1", "click ChangeWeaponButton", "wait 1.1");
+        Assert.Equal((12, 9, packs - 1), (Pistol.ammoCount, PistolReserve.count, SaveManager.Instance.saveCell.AMMO_PACK));
     }
 
     [Fact]
@@ -92,6 +96,14 @@ public class FightTests
         Assert.Equal(MenuState.Game, MenuManager.Instance.state);
         Assert.Equal((12, 24, 3), (Pistol.ammoCount, PistolReserve.count, SaveManager.Instance.saveCell.Weapons[3].cages));
         Assert.True(Session.Shown("ShootButton"));
+    }
+
+    [Fact]
+    public void AGunWithSavedCagesIsTakenUpFirstAndTheRewardFillsIt()
+    {
+        using var game = Round("{\"AMMO_PACK\":0,\"Weapons\":[{\"state\":2},{},{},{\"state\":2,\"cages\":3},{},{},{},{}]}");
+        game.Do("press ShootButton", "wait 3.5", "click AddAmmoRewardButton");
+        Assert.Equal((12, 24, 6, 0), (Pistol.ammoCount, PistolReserve.count, SaveManager.Instance.saveCell.Weapons[3].cages, SaveManager.Instance.saveCell.Weapons[0].cages));
     }
 
     [Fact]

@@ -79,6 +79,12 @@ public class InterfaceTests
         Assert.Equal(0f, Session.Get<Joystick>("Joystick").sensitivity);
         game.Restart();
         Assert.Equal((0f, 0f), (Session.Get<Slider>("SensitivitySlider").value, Session.Get<Joystick>("Joystick").sensitivity));
+
+        // Set to forward only, the buttons come back the same after the game screen is left and shown again.
+        Session.Get<AdditionalControls>("ForwardControls").controlsToUse = AdditionalControls.ControlsOption.OnlyForward;
+        game.Play();
+        game.Do("click PauseButton", "click ResumeButton", "press ForwardButton");
+        Assert.Equal((true, false, 1f), (Session.Shown("ForwardButton"), Session.Shown("BackwardButton"), CrossPlatformInputManager.GetAxis("Forward")));
     }
 
     [Fact]

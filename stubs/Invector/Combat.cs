@@ -325,7 +325,7 @@ namespace Invector.vCharacterController.vActions
         public LayerMask layers;
         /// <summary>Life a bullet loses on this surface, of its 100.</summary>
         public int lostLife = 100;
-        /// <summary>Percent of damage kept past this surface.</summary>
+        /// <summary>Percent of damage lost on this surface.</summary>
         public int lostDamage = 100;
         public float maxThicknessToCross;
         public float minChangeTrajectory;

@@ -84,7 +84,7 @@ public class Barricade : MonoBehaviour
         while (timer > 0)
         {
             yield return 0;
-            timer -= Time.fixedDeltaTime;
+            timer -= Time.deltaTime;
         }
         // The barricade is only deactivated, not destroyed.
         gameObject.SetActive(false);

@@ -193,8 +193,8 @@ public class BonusesController : MonoBehaviour
 
     public void CreateBonus(BonusType neededType, int nums, Transform trans)
     {
-        // The first inactive pooled bonus is reused and parented to trans so it follows it. If
-        // every pooled one is active, nothing drops. A new one is created only when the pool list
+        // The first inactive pooled bonus is reused where trans stands, and left unparented so it
+        // outlasts a body that is destroyed. If every pooled one is active, nothing drops. A new one is created only when the pool list
         // is empty, and it is not added to the pool.
         if (bonusesDictionary.ContainsKey(neededType) && bonusesDictionary[neededType].Count > 0)
         {
@@ -204,7 +204,7 @@ public class BonusesController : MonoBehaviour
                 {
                     // vecUp * 0.25 lifts the drop 0.75 units above the position.
                     bonusesDictionary[neededType][i].ActivateBonus(trans.position + vecUp * 0.25f, nums, 30f);
-                    bonusesDictionary[neededType][i].transform.SetParent(trans);
+                    bonusesDictionary[neededType][i].transform.SetParent(null);
                     break;
                 }
             }
@@ -222,9 +222,9 @@ public class BonusesController : MonoBehaviour
         {
             for (int i = 0; i < bonusesDictionary[neededType].Count; i++)
             {
-                if (!bonusesDictionary[neededType][i].gameObject.activeSelf)
+                if (bonusesDictionary[neededType][i] && !bonusesDictionary[neededType][i].gameObject.activeSelf)
                 {
-                    bonusesDictionary[neededType][i].ActivateBonus(point + vecUp, nums, 30f);
+                    bonusesDictionary[neededType][i].ActivateBonus(point + vecUp * 0.25f, nums, 30f);
                     break;
                 }
             }

@@ -106,13 +106,13 @@ public class BotDead : MonoBehaviour
         if (deadType != DeadType.PARTICLE)
         {
             float timer = 0f;
-            // 0.25 units per second over 2 seconds of accumulated step time lowers the body 0.5
-            // units in total before it is destroyed.
+            // 0.25 units per second over 2 seconds lowers the body 0.5 units in total before it is
+            // destroyed.
             while (timer < 2f)
             {
                 yield return 0;
-                timer += Time.fixedDeltaTime;
-                botTransform.Translate(0f, -0.25f * Time.fixedDeltaTime, 0f);
+                timer += Time.deltaTime;
+                botTransform.Translate(0f, -0.25f * Time.deltaTime, 0f);
             }
         }
         Destroy(gameObject);

@@ -214,10 +214,11 @@ public class BotShootWeapon : MonoBehaviour
                             }
                         }
 
-                        // Velocity is reset before the push. VelocityChange ignores mass, so speed
-                        // is forceMultiplier times damage: 2 and 20 give 40 units per second.
+                        // Velocity is reset before the push along the bullet's own, scattered, facing.
+                        // VelocityChange ignores mass, so speed is forceMultiplier times damage: 2
+                        // and 20 give 40 units per second.
                         rb.velocity = vecZero;
-                        rb.AddForce(BulletPoint.forward * projectile.forceMultiplier * projectile.damage.damageValue, ForceMode.VelocityChange);
+                        rb.AddForce(projectile.transform.forward * projectile.forceMultiplier * projectile.damage.damageValue, ForceMode.VelocityChange);
 
                         if (audioSource && SoundManager.Instance)
                             SoundManager.Instance.PlaySound(shootSoundType, ref audioSource);

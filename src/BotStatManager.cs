@@ -52,7 +52,8 @@ public class BotStatManager : MonoBehaviour
             staminaPunches = stamina;
         }
 
-        if (botMeleeManager != null)
+        // Without any damages yet the weapons keep their own.
+        if (botMeleeManager != null && botDamages != null)
         {
             if (botMeleeManager.rightWeapon != null && CheckMeleeType(botMeleeManager.rightWeapon.meleeType))
             {

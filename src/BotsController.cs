@@ -331,7 +331,7 @@ public class BotsController : MonoBehaviour
 
         for (int i = 0; i < stalkersList.Count; i++)
         {
-            if (i > currentStalkers)
+            if (i >= currentStalkers)
             {
                 break;
             }

@@ -358,6 +358,13 @@ public class EnemyBot : MonoBehaviour, vIMeleeFighter, vIAttackReceiver
 	/// <summary>
 	/// The bot returns to patrol on the next tick.
 	/// </summary>
+	private void OnDestroy()
+	{
+		// The player outlives its bots, so the death listener goes with the bot.
+		if(playerTransform && vThirdPersonController.instance)
+			vThirdPersonController.instance.onDead.RemoveListener(PlayerDeath);
+	}
+
 	private void PlayerDeath(GameObject obj)
 	{
 		if(!agent.isActiveAndEnabled)
@@ -381,7 +388,7 @@ public class EnemyBot : MonoBehaviour, vIMeleeFighter, vIAttackReceiver
 			if(playerTransform)
 			{
 				Quaternion neededRotation = Quaternion.LookRotation(playerTransform.position - selfTransform.position);
-				selfTransform.rotation = Quaternion.Lerp(selfTransform.rotation, neededRotation, Time.fixedDeltaTime * rotateSpeed);
+				selfTransform.rotation = Quaternion.Lerp(selfTransform.rotation, neededRotation, Time.deltaTime * rotateSpeed);
 			}
 		}
 	}
@@ -490,6 +497,7 @@ public class EnemyBot : MonoBehaviour, vIMeleeFighter, vIAttackReceiver
 
 				animator.SetTrigger("death");
 				SetWeapons(false);
+				agent.enabled = false;
 				if(onDead != null)
 					onDead(this.gameObject);
 

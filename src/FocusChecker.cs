@@ -66,6 +66,7 @@ public class FocusChecker : MonoBehaviour {
         if (aiController != null && enemiesList.Contains(aiController))
         {
             enemiesList.Remove(aiController);
+            aiController.onDead.RemoveListener(CheckAI);
         }
 
         CheckEnemies();

@@ -581,9 +581,9 @@ public class GameInterface : MonoBehaviour
         while (timer > 0.0f)
         {
             yield return null;
-            // Each rendered frame subtracts Time.fixedDeltaTime, so the length follows the frame
-            // count. With fixedDeltaTime 0.02, a 3 s timer lasts 150 frames.
-            timer -= Time.fixedDeltaTime;
+            // Each rendered frame subtracts its scaled time, so a 3 s timer lasts 3 s of play and
+            // stands still in a pause.
+            timer -= Time.deltaTime;
             // The fill runs from 1 down to 0, e.g. 1.5 s left of 3 gives 0.5.
             BarricadeImageSlider.fillAmount = timer / maxTimer;
         }

@@ -122,12 +122,12 @@ public class TurretObject : MonoBehaviour, vIMeleeFighter, vIAttackReceiver {
             {
                 //rotate turret to target
                 Quaternion targetRotation = Quaternion.LookRotation(targetPos + vecUp, vecUp);
-                selfTransform.rotation = Quaternion.Slerp(selfTransform.rotation, targetRotation, Time.fixedDeltaTime * SpeedRotation);
+                selfTransform.rotation = Quaternion.Slerp(selfTransform.rotation, targetRotation, Time.deltaTime * SpeedRotation);
 
                 Vector3 eyA = selfTransform.eulerAngles;
-                if (eyA.y - targetRotation.eulerAngles.y <= 5f)
+                if (Mathf.Abs(Mathf.DeltaAngle(eyA.y, targetRotation.eulerAngles.y)) <= 5f)
                 {
-                    shootingTimer -= Time.fixedDeltaTime;
+                    shootingTimer -= Time.deltaTime;
                     if (shootingTimer <= 0f)
                     {
                         if (SpawnPoints.Length > 0 && TurretBullet)

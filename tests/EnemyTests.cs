@@ -38,6 +38,13 @@ public class EnemyTests
         Assert.True(health - Session.Player.currentHealth >= 5f);
         Assert.Equal(0f, (health - Session.Player.currentHealth) % 5f);
         Assert.NotEmpty(BulletController.Instance.enemyBulletsList);
+
+        // With a scatter each bullet flies the way it was turned, not straight out of the muzzle.
+        stalker.GetComponent<BotShootWeapon>().bulletScatter = 10f;
+        game.Do("wait 3");
+        Transform muzzle = stalker.GetComponent<BotShootWeapon>().BulletPoint;
+        Assert.All(BulletController.Instance.enemyBulletsList, b => Assert.True(Vector3.Angle(b.GetComponent<Rigidbody>().velocity, b.transform.forward) < 0.1f));
+        Assert.Contains(BulletController.Instance.enemyBulletsList, b => Vector3.Angle(b.transform.forward, muzzle.forward) > 1f);
     }
 
     [Fact]
@@ -49,6 +56,13 @@ public class EnemyTests
         Session.Player.transform.position = new Vector3(40, 0, 0);
         game.Do("wait 3");
         Assert.True(Session.Player.currentHealth < 200f);
+
+        // Paused, the turret holds its fire.
+        game.Do("click PauseButton");
+        int bullets = Object.FindObjectsOfType<vEnemyProjectileControl>().Length;
+        game.Do("wait 3");
+        Assert.Equal(bullets, Object.FindObjectsOfType<vEnemyProjectileControl>().Length);
+        game.Do("click ResumeButton");
 
         game.WalkTo(new Vector3(40, 0, 15));
         Session.Player.transform.position = new Vector3(0, 0, 82);
@@ -78,6 +92,10 @@ public class EnemyTests
         using var game = Round();
         v_AIController zombie = Zombies()[0];
         zombie.ChangeHealth(-1000);
+        BonusesController.Instance.CreateBonus(BonusType.ENERGY_DRINK, 1, zombie.transform);
+        Bonus drop = Object.FindObjectsOfType<Bonus>().Single(b => b.bonusType == BonusType.ENERGY_DRINK);
+        drop.gameObject.SetActive(false);
+        BonusesController.Instance.CreateBonus(BonusType.ENERGY_DRINK, 1, zombie.transform);
         Assert.Equal("1 / 5", Session.Text("MissionText"));
         Assert.Contains("audio: Zombie(Clone) plays zombie_death", game.Output.ToString());
         float y = zombie.transform.position.y;
@@ -85,10 +103,17 @@ public class EnemyTests
         Assert.True(zombie.transform.position.y < y);
         game.Do("wait 1.5");
         Assert.True(zombie == null);
+        // Its loot, a pooled bonus used again, lies on where it fell.
+        Assert.True(drop && drop.gameObject.activeSelf);
 
         EnemyBot stalker = Object.FindObjectOfType<EnemyBot>();
+        game.Do("wait 1");
         stalker.OnReceiveAttack(new vDamage { damageValue = 1000 }, null);
         Assert.NotNull(GameObject.Find("DeathBurst(Clone)"));
+        // The dead stalker stays where it fell.
+        Vector3 fell = stalker.transform.position;
+        game.Do("wait 1");
+        Assert.Equal(fell, stalker.transform.position);
         game.Do("wait 10.5");
         Assert.True(stalker == null);
     }
@@ -126,7 +151,7 @@ public class EnemyTests
         first.gameObject.SetActive(false);
         BonusesController.Instance.CreateBonus(BonusType.ENERGY_DRINK, 1, at);
         Assert.True(first.gameObject.activeSelf);
-        Assert.Same(at, first.transform.parent);
+        Assert.Null(first.transform.parent);
     }
 
     [Fact]

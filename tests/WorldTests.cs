@@ -65,7 +65,10 @@ public class WorldTests
         Assert.True(barricade.activeSelf);
 
         game.WalkTo(barricade.transform.position);
-        game.Do("click UseButton", "wait 5.5");
+        // A pause stops the count, on the barricade and on its timer.
+        game.Do("click UseButton", "wait 1", "click PauseButton", "wait 6", "click ResumeButton");
+        Assert.True(barricade.activeSelf && Session.Shown("BarricadeTimer"));
+        game.Do("wait 4.5");
         Assert.False(barricade.activeSelf);
         Assert.Equal("Barricade was destroyed", Session.Text("MessageText"));
         Assert.DoesNotContain(ToolType.AXE, ToolsController.Instance.toolsList);

@@ -67,7 +67,7 @@ public class CharacteristicsShop : Shop
                 // upgrade handler. Other items stay unsubscribed.
                 if (charaDict.ContainsKey(strType))
                 {
-                    AbilityShopItems[i].SetAbility(charaDict[AbilityShopItems[i].abilityTypeName].prices, charaDict[AbilityShopItems[i].abilityTypeName].level);
+                    AbilityShopItems[i].SetAbility(charaDict[strType].prices, charaDict[strType].level);
                     AbilityShopItems[i].UpgradeEvent += CheckUpgrade;
                 }
             }
@@ -76,13 +76,15 @@ public class CharacteristicsShop : Shop
 
     public void CheckUpgrade(UpgradableAbility ability)
     {
+        // The sheet's names are keyed in their normalised form, as Init keys them.
+        string typeName = ability.abilityTypeName.Replace(" ", "_").Replace("-", "_").Trim();
         if (MoneyController.Instance != null)
         {
-            if (charaDict.ContainsKey(ability.abilityTypeName))
+            if (charaDict.ContainsKey(typeName))
             {
                 // Level indexes the next price: level 0 buys prices[0], level 4 buys prices[4].
                 // With five tiers, level 5 would index past the array.
-                int nextPrice = charaDict[ability.abilityTypeName].prices[charaDict[ability.abilityTypeName].level];
+                int nextPrice = charaDict[typeName].prices[charaDict[typeName].level];
 
                 // BuyItem deducts money only on success. On failure nothing below runs and the
                 // level stays as it was.
@@ -91,11 +93,11 @@ public class CharacteristicsShop : Shop
                     ability.UpgradeAbility();
                     // The level is raised before analytics and saving, so both record the new
                     // level.
-                    charaDict[ability.abilityTypeName].level++;
+                    charaDict[typeName].level++;
 
                     if (LANRIDORFlurry.Instance != null)
                     {
-                        LANRIDORFlurry.Instance.pSetEventNameKeyVal("Buy Upgrade", ability.abilityTypeName, charaDict[ability.abilityTypeName].level.ToString());
+                        LANRIDORFlurry.Instance.pSetEventNameKeyVal("Buy Upgrade", ability.abilityTypeName, charaDict[typeName].level.ToString());
                     }
 
                     if (GBNHZshow.Instance)
@@ -105,13 +107,13 @@ public class CharacteristicsShop : Shop
 
                     if (SaveManager.Instance != null)
                     {
-                        SaveManager.Instance.SetIntValueByName(ability.abilityTypeName, charaDict[ability.abilityTypeName].level);
+                        SaveManager.Instance.SetIntValueByName(typeName, charaDict[typeName].level);
                         SaveManager.Instance.SaveData();
                     }
 
                     if (ChangeItemAction != null)
-                        ChangeItemAction.Invoke(ability.abilityTypeName);
-                    SetCharacteristic(ability.abilityTypeName);
+                        ChangeItemAction.Invoke(typeName);
+                    SetCharacteristic(typeName);
                 }
             }
         }

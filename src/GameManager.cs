@@ -316,7 +316,7 @@ public class GameManager : MonoBehaviour {
         // delay runs at the speed the Game panel set.
         yield return new WaitForSeconds(2f);
 
-        if (LANRIDORFlurry.Instance)
+        if (LANRIDORFlurry.Instance && SaveManager.Instance)
             LANRIDORFlurry.Instance.pSetEventStr((isWin ? "Win Level " : "Lose Level ") + SaveManager.Instance.saveCell.LEVEL);
         // MenuManager stores the result before the WinLose panel opens, so its later taps are
         // tagged WW or LW.
@@ -326,7 +326,8 @@ public class GameManager : MonoBehaviour {
         {
             menuManager.SetMenuState(MenuState.WinLose);
             // Shows the coins earned this round, or "0" when there is no MoneyController.
-            gameInterface.SetWinLosePanel(isWin, MoneyController.Instance == null ? "0" : MoneyController.Instance.MissionMoney.ToString());
+            if (gameInterface)
+                gameInterface.SetWinLosePanel(isWin, MoneyController.Instance == null ? "0" : MoneyController.Instance.MissionMoney.ToString());
         }
         if(playerController)
         {
@@ -335,7 +336,8 @@ public class GameManager : MonoBehaviour {
             playerController.AddHealth(100f);
             playerController.SetStartPoint();
 
-            playerWeaponController.DeactivateWeapon   (playerWeaponController.gameObject);
+            if (playerWeaponController)
+                playerWeaponController.DeactivateWeapon   (playerWeaponController.gameObject);
         }
         if (GBNHZshow.Instance)
             GBNHZshow.Instance.Show(isWin ? "win" : "lose");

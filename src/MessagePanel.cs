@@ -56,8 +56,8 @@ public class MessagePanel : MonoBehaviour
                     messageText.rectTransform.anchorMin = anchorMinWithoutImage;
                 }
             }
-            // Every call starts another 3 s hide. Deactivating the object stops all of its
-            // coroutines, so the first to finish cancels the rest.
+            // Every call restarts the 3 s hide, so a new message gets its full time.
+            StopAllCoroutines();
             StartCoroutine(ViewPanel());
         }
     }

@@ -86,7 +86,8 @@ public class MinimapController : MonoBehaviour
         if (PlayerTransform == null && Invector.vGameController.instance != null && Invector.vGameController.instance.currentController != null)
             PlayerTransform = Invector.vGameController.instance.currentController.transform;
         // Runs in LateUpdate so the map uses the player's position after this frame's movement.
-        selfTransform.position = PlayerTransform.position + vecUp;
+        if (PlayerTransform)
+            selfTransform.position = PlayerTransform.position + vecUp;
     }
 
     #region Arrow's rotation

@@ -38,6 +38,12 @@ public class MoneyController : MonoBehaviour
         LANRIDORCheatGUI.OnAddMoney += AddMoney;
     }
 
+    void OnDestroy()
+    {
+        // The cheat event is static and outlives a scene reload.
+        LANRIDORCheatGUI.OnAddMoney -= AddMoney;
+    }
+
     public void AddMoney(int add)
     {
         // The balance never goes below zero: with 30 coins, AddMoney(-50) leaves 0. Every change

@@ -51,6 +51,9 @@ public class SkinsShop : Shop
                 SaveManager.Instance.saveCell.Skins[0] = 2;
                 SaveManager.Instance.SaveData();
             }
+            // A save from before rows were added gets their places, unowned.
+            else if (SaveManager.Instance.saveCell.Skins.Length < sdata.Length)
+                Array.Resize(ref SaveManager.Instance.saveCell.Skins, sdata.Length);
 
             int j = 0;
             foreach (SkinShopItem data in sdata)

@@ -108,7 +108,7 @@ public class SoundManager : MonoBehaviour
     /// <param name="state"></param>
     void SetMusicForPanel(MenuState state)
     {
-        bool clipIsNull = musicSource.clip == null;
+        bool clipIsNull = musicSource != null && musicSource.clip == null;
         if (musicSource != null && musicDictionary.TryGetValue(state, out musicClip))
         {
             // Clips are compared by name, so returning to a panel with the same music keeps it

@@ -125,9 +125,13 @@ public class WeaponItemPanel : MonoBehaviour
                 {
                     buttonBackImage.sprite = changedSprite;
                 }
-                else if (boughtedSprite)
+                else if (isBoughted && boughtedSprite)
                 {
                     buttonBackImage.sprite = boughtedSprite;
+                }
+                else if (!isBoughted && standartSprite)
+                {
+                    buttonBackImage.sprite = standartSprite;
                 }
             }
         }

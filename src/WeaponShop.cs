@@ -74,11 +74,15 @@ public class WeaponShop : Shop
                         SaveManager.Instance.saveCell.Weapons[i].state = 0;
                 }
             }
+            // A save from before rows were added gets their slots, not bought.
+            else if (SaveManager.Instance.saveCell.Weapons.Length < data.Length)
+                System.Array.Resize(ref SaveManager.Instance.saveCell.Weapons, data.Length);
 
             foreach (WeaponsCloudData weapon in data)
             {
                 if (weapon == null)
                 {
+                    itemID++;
                     continue;
                 }
 

@@ -123,6 +123,16 @@ public class ShopTests
     }
 
     [Fact]
+    public void ASaveFromBeforeRowsWereAddedGetsThemUnownedAndTheyCanBeBought()
+    {
+        using var game = new Session("{\"MONEY\":2500,\"Skins\":[2,0],\"Weapons\":[{\"state\":2},{},{},{\"state\":2}]}");
+        Assert.Equal(new[] { 2, 0, 0, 2, 0, 0, 0, 0 }, Save.Weapons.Select(w => w.state));
+        Assert.Equal(new[] { 2, 0, 0, 0 }, Save.Skins);
+        game.Do("click MenuShopButton", "click BuyButton#6", "click SkinsTab", "click BuyButton#4");
+        Assert.Equal((2, 2, 100), (Save.Weapons[5].state, Save.Skins[3], MoneyController.Instance.Money));
+    }
+
+    [Fact]
     public void ASkinBoughtIsTheOneSelectedAndOwnedOnesSwitchForFree()
     {
         using var game = new Session(Session.Save(money: 600));

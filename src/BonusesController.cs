@@ -193,9 +193,9 @@ public class BonusesController : MonoBehaviour
 
     public void CreateBonus(BonusType neededType, int nums, Transform trans)
     {
-        // The first inactive pooled bonus is reused where trans stands, and left unparented so it
-        // outlasts a body that is destroyed. If every pooled one is active, nothing drops. A new one is created only when the pool list
-        // is empty, and it is not added to the pool.
+        // The first inactive pooled bonus is reused at trans, unparented so it outlasts a body that
+        // is destroyed. If every pooled one is active, nothing drops. A new one is created only
+        // when the pool list is empty, and it is not added to the pool.
         if (bonusesDictionary.ContainsKey(neededType) && bonusesDictionary[neededType].Count > 0)
         {
             for (int i = 0; i < bonusesDictionary[neededType].Count; i++)

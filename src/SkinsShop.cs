@@ -44,7 +44,7 @@ public class SkinsShop : Shop
         if (sdata != null && sdata.Length > 0)
         {
             // First run: every skin starts unowned except the first, which is marked selected and
-            // saved. The array length is fixed to the sheet's row count at that moment.
+            // saved. The array is sized to the sheet's row count.
             if (SaveManager.Instance.saveCell.Skins == null || SaveManager.Instance.saveCell.Skins.Length == 0)
             {
                 SaveManager.Instance.saveCell.Skins = new int[sdata.Length];

@@ -76,7 +76,7 @@ public class WeaponShop : Shop
             }
             // A save from before rows were added gets their slots, not bought.
             else if (SaveManager.Instance.saveCell.Weapons.Length < data.Length)
-                System.Array.Resize(ref SaveManager.Instance.saveCell.Weapons, data.Length);
+                Array.Resize(ref SaveManager.Instance.saveCell.Weapons, data.Length);
 
             foreach (WeaponsCloudData weapon in data)
             {

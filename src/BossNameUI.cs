@@ -10,8 +10,7 @@ public class BossNameUI : MonoBehaviour
         // The label always gets the fixed text BOSS. A missing Text reference is ignored.
         if (BossNameText)
         {
-            string postfix = "BOSS";
-            BossNameText.text = postfix;
+            BossNameText.text = "BOSS";
         }
     }
 }

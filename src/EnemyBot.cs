@@ -181,9 +181,7 @@ public class EnemyBot : MonoBehaviour, vIMeleeFighter, vIAttackReceiver
 	/// </summary>
 	public void SetStartHealthParameters(float maxHP)
 	{
-		float newMaxHealth = maxHP;
-		float HealthRatio = maxHealth / newMaxHealth;
-		currentHealth = maxHealth = newMaxHealth;
+		currentHealth = maxHealth = maxHP;
 
 		if(spriteHealth) spriteHealth.SetParameters(maxHealth, currentHealth);
 	}

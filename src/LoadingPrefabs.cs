@@ -53,7 +53,7 @@ public class LoadingPrefabs : MonoBehaviour
 
 				// Each copy takes the point's world position, rotation and local scale, then is
 				// parented here.
-				Transform instance = ((GameObject)Instantiate(prefabs,points[i + j].position, points[i + j].rotation)).transform;
+				Transform instance = Instantiate(prefabs,points[i + j].position, points[i + j].rotation).transform;
 
 				instance.localScale = points[i + j].localScale;
 				instance.SetParent(selfTransform);

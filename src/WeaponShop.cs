@@ -86,7 +86,7 @@ public class WeaponShop : Shop
                     continue;
                 }
 
-                WeaponItemPanel shopItem = (WeaponItemPanel)Instantiate(shopItemPrefab, rootWindowTransform);
+                WeaponItemPanel shopItem = Instantiate(shopItemPrefab, rootWindowTransform);
                 if (shopItem != null)
                 {
                     weaponsDictionary.Add(itemID, weapon);

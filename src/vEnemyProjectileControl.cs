@@ -126,7 +126,7 @@ public class vEnemyProjectileControl : MonoBehaviour
                             // holds it at minDamage.
                             var percent = (int)System.Math.Round((double)(100f * (currentDist - DropOffStart)) / (double)(DropOffEnd - DropOffStart));
                             damageAmount += Mathf.Clamp(percent * 0.01f, 0, 1);
-                            damage.damageValue = maxDamage - (int)(damageRange * (float)damageAmount);
+                            damage.damageValue = maxDamage - (int)(damageRange * damageAmount);
                         }
                         else
                             damage.damageValue = maxDamage;

@@ -368,7 +368,7 @@ public class BotsController : MonoBehaviour
 
                 if (TPC && stalkerPrefab.Length > 0)
                 {
-                    Transform tcpTrans = TPC.transform;
+                    Transform playerTransform = TPC.transform;
 
                     for (int i = 0; i < currentStalkers - aliveBots; i++)
                     {
@@ -382,7 +382,7 @@ public class BotsController : MonoBehaviour
                             // The same precondition applies to StalkerPoints: one point must lie
                             // beyond MinBotDistance, or the loop does not end.
                             stalkerIndex = UnityEngine.Random.Range(0, missionManager.missionDistricts[districtIndex].StalkerPoints.Length);
-                            sqrMagnitude = (tcpTrans.position - missionManager.missionDistricts[districtIndex].StalkerPoints[stalkerIndex].position).sqrMagnitude;
+                            sqrMagnitude = (playerTransform.position - missionManager.missionDistricts[districtIndex].StalkerPoints[stalkerIndex].position).sqrMagnitude;
                         }
                         while (sqrMinBotDistance >= sqrMagnitude);
 

@@ -82,9 +82,9 @@ public class BotsStatsLoader : MonoBehaviour
 
                 if (_instance == null)
                 {
-                    GameObject btstsObj = new GameObject("BotsStatsLoader");
-                    _instance = btstsObj.AddComponent<BotsStatsLoader>();
-                    DontDestroyOnLoad(btstsObj);
+                    GameObject loaderObject = new GameObject("BotsStatsLoader");
+                    _instance = loaderObject.AddComponent<BotsStatsLoader>();
+                    DontDestroyOnLoad(loaderObject);
                 }
             }
             return _instance;

@@ -79,13 +79,13 @@ public class FocusChecker : MonoBehaviour {
 
         // Becomes true on the first living enemy found. Destroyed entries are removed and the
         // index is stepped back so the next entry is not skipped.
-        bool noenemies = false;
+        bool hasEnemies = false;
         for (int i = 0; i < enemiesList.Count; i++)
         {
 
             if (enemiesList[i] != null && enemiesList[i].currentHealth > 0.0f)
             {
-                noenemies = true;
+                hasEnemies = true;
                 break;
             }
             else
@@ -98,7 +98,7 @@ public class FocusChecker : MonoBehaviour {
             }
         }
 
-        AutofocusButton.SetActive(noenemies);
+        AutofocusButton.SetActive(hasEnemies);
     }
 
     private void CheckAI(GameObject obj)

@@ -89,7 +89,7 @@ public class PlayerWeaponController : MonoBehaviour
     {
         if (Weapons.Length > 0)
         {
-            bool isCage = SaveManager.Instance && SaveManager.Instance.saveCell;
+            bool hasSave = SaveManager.Instance && SaveManager.Instance.saveCell;
 
             weaponsDictionary.Clear();
             for (int i = 0; i < Weapons.Length; i++)
@@ -97,7 +97,7 @@ public class PlayerWeaponController : MonoBehaviour
                 if (Weapons[i].WeaponPrefab)
                 {
                     int ID = Weapons[i].itemID;
-                    weaponsDictionary.Add(ID, new WeaponAndAmmo(Weapons[i].itemID, isCage ? SaveManager.Instance.saveCell.AMMO_PACK : 0, Weapons[i].WeaponPrefab, isCage && SaveManager.Instance.saveCell.Weapons[ID].state == 2));
+                    weaponsDictionary.Add(ID, new WeaponAndAmmo(Weapons[i].itemID, hasSave ? SaveManager.Instance.saveCell.AMMO_PACK : 0, Weapons[i].WeaponPrefab, hasSave && SaveManager.Instance.saveCell.Weapons[ID].state == 2));
                     Weapons[i].WeaponPrefab.SetActive(false);
 
                     if (weaponShop && weaponShop.weaponsDictionary.ContainsKey(ID))
@@ -141,9 +141,9 @@ public class PlayerWeaponController : MonoBehaviour
             if (SaveManager.Instance.saveCell.AMMO_PACK < SaveManager.Instance.saveCell.AMMO_PACK_MAX)
             {
                 SaveManager.Instance.saveCell.AMMO_PACK++;
-                int _ammoID = weaponsDictionary[shootWeaponID].weapon.GetComponent<vShooterWeapon>().ammoID;
+                int ammoID = weaponsDictionary[shootWeaponID].weapon.GetComponent<vShooterWeapon>().ammoID;
 
-                shooterManager.ammoManager.AddAmmoForWeapon(_ammoID, weaponShop.weaponsDictionary[shootWeaponID].CageVolume);
+                shooterManager.ammoManager.AddAmmoForWeapon(ammoID, weaponShop.weaponsDictionary[shootWeaponID].CageVolume);
 
                 SaveManager.Instance.SaveData();
             }
@@ -543,8 +543,8 @@ public class PlayerWeaponController : MonoBehaviour
 
             int weaponID = weaponsDictionary[this.weaponID].ID;
 
-            var isBonus = SaveManager.Instance && SaveManager.Instance.saveCell;
-            if (isBonus && SaveManager.Instance.saveCell.AMMO_PACK > 0)
+            var hasSave = SaveManager.Instance && SaveManager.Instance.saveCell;
+            if (hasSave && SaveManager.Instance.saveCell.AMMO_PACK > 0)
             {
                 weaponsDictionary[weaponID].ammo = weaponsDictionary[weaponID].ammoInCage;
                 SaveManager.Instance.saveCell.AMMO_PACK--;
@@ -554,7 +554,7 @@ public class PlayerWeaponController : MonoBehaviour
             if (!isFastReload && ReloadAmmoAction != null && weaponShop)
             {
                 float reloadTime = weaponShop.weaponsDictionary[weaponID].Reload;
-                if (isBonus && reloadTime < 1f)
+                if (hasSave && reloadTime < 1f)
                     reloadTime = 1f;
 
                 ReloadAmmoAction(reloadTime);
@@ -709,9 +709,9 @@ public class PlayerWeaponController : MonoBehaviour
     /// </summary>
     public void DeactivateWeapon(GameObject obj)
     {
-        foreach (var kvp in weaponsDictionary.Values)
+        foreach (var weaponAndAmmo in weaponsDictionary.Values)
         {
-            kvp.weapon.gameObject.SetActive(false);
+            weaponAndAmmo.weapon.gameObject.SetActive(false);
         }
         if (shooterManager && shooterManager.rWeapon != null)
         {

@@ -6,7 +6,7 @@ using Invector.CharacterController;
 /// </summary>
 public class SoldierStats : MonoBehaviour {
 
-    private Invector.v_AIController tpc;
+    private Invector.v_AIController aiController;
     private vShooterManager shooterManager;
     private vShooterWeapon shooterWeapon;
 
@@ -15,7 +15,7 @@ public class SoldierStats : MonoBehaviour {
     // Use this for initialization
     void Awake () {
 	
-        tpc = GetComponent<Invector.v_AIController>();
+        aiController = GetComponent<Invector.v_AIController>();
 
         shooterManager = GetComponent<vShooterManager>();
 
@@ -34,7 +34,7 @@ public class SoldierStats : MonoBehaviour {
     {
         if (data != null)
         {
-            if (tpc)
+            if (aiController)
             {
                 // Speeds scale by data.Speed / MaxSpeed, so 3 / 6 halves them. The scaling
                 // multiplies the current values, so repeated calls compound.
@@ -42,10 +42,10 @@ public class SoldierStats : MonoBehaviour {
                 if (BotsStatsLoader.Instance && BotsStatsLoader.Instance.MaxSpeed > 0.0f)
                     ratio = data.Speed / BotsStatsLoader.Instance.MaxSpeed;
 
-                tpc.currentHealth = tpc.maxHealth = data.Health;
-                tpc.patrolSpeed *= ratio;
-                tpc.chaseSpeed *= ratio;
-                tpc.strafeSpeed *= ratio;
+                aiController.currentHealth = aiController.maxHealth = data.Health;
+                aiController.patrolSpeed *= ratio;
+                aiController.chaseSpeed *= ratio;
+                aiController.strafeSpeed *= ratio;
             }
             if (shooterWeapon)
             {

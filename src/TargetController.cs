@@ -17,7 +17,7 @@ public class TargetController : MonoBehaviour {
     /// <summary>
     /// Places the particle 0.1 above the target's pivot.
     /// </summary>
-    private Vector3 vectorZero = Vector3.zero + Vector3.up * 0.1f;
+    private Vector3 particleOffset = Vector3.zero + Vector3.up * 0.1f;
 
 
     private void Awake()
@@ -55,7 +55,7 @@ public class TargetController : MonoBehaviour {
     private void SetTarget(Transform tform)
     {
         particleTransform.SetParent(tform);
-        particleTransform.localPosition = vectorZero;
+        particleTransform.localPosition = particleOffset;
         particleTransform.gameObject.SetActive(true);
     }
 

@@ -98,11 +98,11 @@ public class ToolsController : MonoBehaviour
     /// The barricade is remembered even without a matching tool, and UseTool acts on the last one
     /// checked. With an empty tool list it returns early and records nothing.
     /// </summary>
-    public bool HasTool(Barricade brcd)
+    public bool HasTool(Barricade barricade)
     {
-        if (toolsList.Count == 0 || !brcd) return false;
+        if (toolsList.Count == 0 || !barricade) return false;
 
-        bool hasTool = toolsList.Contains(brcd.barricadeTool);
+        bool hasTool = toolsList.Contains(barricade.barricadeTool);
 
         if (hasTool)
         {
@@ -110,7 +110,7 @@ public class ToolsController : MonoBehaviour
                 ActivateToolAction();
         }
 
-        this.barricade = brcd;
+        this.barricade = barricade;
         return hasTool;
     }
 
@@ -183,11 +183,11 @@ public class ToolsController : MonoBehaviour
             StopBarricadeDestroying();
     }
 
-    public void FindNotebook(BonusObject ntbk)
+    public void FindNotebook(BonusObject notebook)
     {
-        if (ntbk != null)
+        if (notebook != null)
         {
-            notebook = ntbk;
+            this.notebook = notebook;
             if (ActivateToolAction != null)
                 ActivateToolAction();
         }
@@ -196,11 +196,11 @@ public class ToolsController : MonoBehaviour
     /// <summary>
     /// Clears only when the notebook being left is the one in use.
     /// </summary>
-    public void LeaveNotebook(BonusObject ntbk)
+    public void LeaveNotebook(BonusObject notebook)
     {
-        if (notebook.Equals(ntbk))
+        if (this.notebook.Equals(notebook))
         {
-            notebook = null;
+            this.notebook = null;
             if (StopBarricadeDestroying != null)
                 StopBarricadeDestroying();
         }

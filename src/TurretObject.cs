@@ -124,8 +124,8 @@ public class TurretObject : MonoBehaviour, vIMeleeFighter, vIAttackReceiver {
                 Quaternion targetRotation = Quaternion.LookRotation(targetPos + vecUp, vecUp);
                 selfTransform.rotation = Quaternion.Slerp(selfTransform.rotation, targetRotation, Time.deltaTime * SpeedRotation);
 
-                Vector3 eyA = selfTransform.eulerAngles;
-                if (Mathf.Abs(Mathf.DeltaAngle(eyA.y, targetRotation.eulerAngles.y)) <= 5f)
+                Vector3 turretAngles = selfTransform.eulerAngles;
+                if (Mathf.Abs(Mathf.DeltaAngle(turretAngles.y, targetRotation.eulerAngles.y)) <= 5f)
                 {
                     shootingTimer -= Time.deltaTime;
                     if (shootingTimer <= 0f)

@@ -60,7 +60,7 @@ public class vEnemyProjectileControl : MonoBehaviour
     private RaycastHit hitInfo;
     private Transform selfTransform;
     private float[] shiftArray = new float[] { -1 , 0, 1};
-    private float d;
+    private float distanceFromStart;
 
     void Awake()
     {
@@ -85,10 +85,10 @@ public class vEnemyProjectileControl : MonoBehaviour
     protected virtual void Update()
     {
         bulletTimer -= Time.deltaTime;
-        d = Vector3.Distance(startPosition, selfTransform.position);
+        distanceFromStart = Vector3.Distance(startPosition, selfTransform.position);
 
         // Invoking the event does not return, so the casts below still run this frame.
-        if (d >= distance || bulletTimer <= 0)
+        if (distanceFromStart >= distance || bulletTimer <= 0)
             onDestroyEvent.Invoke(this);
 
         for(int i = 0; i < shiftArray.Length; i++)
@@ -101,7 +101,7 @@ public class vEnemyProjectileControl : MonoBehaviour
                 
                 // Total travel is the distance since the last hit plus the distance accumulated
                 // before it. This keeps drop-off based on the whole path.
-                float currentDist = d + castDist;
+                float currentDist = distanceFromStart + castDist;
 
                 // Destroy tags are checked before ignore tags and win if a tag is in both lists.
                 if (destroyBulletTags.Count > 0 && destroyBulletTags.Contains(hitInfo.collider.gameObject.tag))
@@ -156,8 +156,8 @@ public class vEnemyProjectileControl : MonoBehaviour
                     }
                     
                     // Moves 0.02 past the surface so the next linecast starts beyond it. Resetting
-                    // startPosition makes d count from this hit, with castDist carrying the
-                    // earlier travel.
+                    // startPosition makes distanceFromStart count from this hit, with castDist
+                    // carrying the earlier travel.
                     selfTransform.position = hitInfo.point + selfTransform.forward * 0.02f;
                     startPosition = selfTransform.position;
                     castDist = currentDist;

@@ -118,21 +118,21 @@ public class HelpfulShop : Shop
                 switch (key.helpfulType)
                 {
                     case HelpfulType.FIRST_AID:
-                        int val = SaveManager.Instance.saveCell.FIRST_AID_KIT;
+                        int firstAidKits = SaveManager.Instance.saveCell.FIRST_AID_KIT;
                         // A max of 0 is passed when stock is empty. SetBar hides the bar for any
                         // value of 0 or less anyway.
-                        key.SetBar(val, (val <= 0 ? 0 : SaveManager.Instance.saveCell.FIRST_AID_KIT_MAX));
-                        key.SetBoughted(val >= SaveManager.Instance.saveCell.FIRST_AID_KIT_MAX);
+                        key.SetBar(firstAidKits, (firstAidKits <= 0 ? 0 : SaveManager.Instance.saveCell.FIRST_AID_KIT_MAX));
+                        key.SetBoughted(firstAidKits >= SaveManager.Instance.saveCell.FIRST_AID_KIT_MAX);
                         break;
                     case HelpfulType.AMMO:
-                        int val2 = SaveManager.Instance.saveCell.AMMO_PACK;
-                        key.SetBar(val2, (val2 <= 0 ? 0 : SaveManager.Instance.saveCell.AMMO_PACK_MAX));
-                        key.SetBoughted(val2 >= SaveManager.Instance.saveCell.AMMO_PACK_MAX);
+                        int ammoPacks = SaveManager.Instance.saveCell.AMMO_PACK;
+                        key.SetBar(ammoPacks, (ammoPacks <= 0 ? 0 : SaveManager.Instance.saveCell.AMMO_PACK_MAX));
+                        key.SetBoughted(ammoPacks >= SaveManager.Instance.saveCell.AMMO_PACK_MAX);
                         break;
                     case HelpfulType.ENERGY_DRINK:
-                        int val3 = SaveManager.Instance.saveCell.ENERGY_DRINK;
-                        key.SetBar(val3, (val3 <= 0 ? 0 : SaveManager.Instance.saveCell.ENERGY_DRINK_MAX));
-                        key.SetBoughted(val3 >= SaveManager.Instance.saveCell.ENERGY_DRINK_MAX);
+                        int energyDrinks = SaveManager.Instance.saveCell.ENERGY_DRINK;
+                        key.SetBar(energyDrinks, (energyDrinks <= 0 ? 0 : SaveManager.Instance.saveCell.ENERGY_DRINK_MAX));
+                        key.SetBoughted(energyDrinks >= SaveManager.Instance.saveCell.ENERGY_DRINK_MAX);
                         break;
                 }                
             }
